@@ -5,6 +5,7 @@ using Plugin.Connectivity;
 using Rg.Plugins.Popup.Services;
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -125,7 +126,7 @@ namespace LanroTra
                 }
             }
         }
-        public async void getLocalization(string url)
+        public async Task getLocalization(string url)
         {
             // Any failure is swallowed and leaves LocalizationData unchanged.
             try

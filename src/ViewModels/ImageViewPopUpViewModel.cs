@@ -1,3 +1,4 @@
+using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 
 namespace LanroTra.ViewModels
@@ -25,6 +26,8 @@ namespace LanroTra.ViewModels
         {
             Path = path;
         }
+
+        public Command ClosePopup => new Command(async () => await PopupNavigation.Instance.PopAsync());
 
     }
 }

@@ -17,6 +17,7 @@ using System.Text.RegularExpressions;
 using Rg.Plugins.Popup.Services;
 using LanroTra.Views;
 using LanroTra.Localization;
+using PermissionStatus = Plugin.Permissions.Abstractions.PermissionStatus;
 
 namespace LanroTra.ViewModels
 {
@@ -1090,8 +1091,8 @@ namespace LanroTra.ViewModels
                         var result3 = result2.Data;
                         if (result3 != null)
                         {
-                            Comment = string.Empty;
-                            MakePublic = false;
+                            EditComment = string.Empty;
+                            EditMakePublic = false;
                             DependencyService.Get<Models.IMessage>().ShortAlert(result3.Message);
                             EditCommentPopUpVisible = false;
                             getAllTicketComments(id);
@@ -1117,8 +1118,8 @@ namespace LanroTra.ViewModels
                     var result = result1.Data;
                     if (result != null)
                     {
-                        Comment = string.Empty;
-                        MakePublic = false;
+                        EditComment = string.Empty;
+                        EditMakePublic = false;
                         DependencyService.Get<Models.IMessage>().ShortAlert(result.Message);
                         EditCommentPopUpVisible = false;
                         getAllTicketComments(id);

@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace LanroTra.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AddTicketPage : ContentPage
     {
         /// <summary>
@@ -85,6 +84,10 @@ namespace LanroTra.Views
                 VerticalOptions = LayoutOptions.StartAndExpand,
                 VerticalScrollBarVisibility = ScrollBarVisibility.Never
             };
+            // Each suggestion row shows the company's label rather than the row object's type name.
+            var companyRow = new DataTemplate(typeof(TextCell));
+            companyRow.SetBinding(TextCell.TextProperty, "label");
+            ctcompanyListView.ItemTemplate = companyRow;
             ctcompanyListView.ItemSelected += CtcompanyListView_ItemSelected;
             Grid.SetRow(ctcompanyListView, 2);
             formGrid.Children.Add(ctcompanyListView);

@@ -13,6 +13,16 @@ namespace LanroTra.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AddTicketPage : ContentPage
     {
+        #region fields
+        CustomStyles.CustomEntry ctcompany;
+        ListView ctcompanyListView;
+        CustomStyles.CustomPicker ctcontact, ctinternalcompany, ctaddress;
+        CustomStyles.CustomEditor ctsubject, ctinternalDescription, ctexternalDescription;
+        Button AddTicketBTN;
+        BoxView ctcompanyBottomLine, ctcontactBottomLine, ctinternalcompanyBottomLine, ctaddressBottomLine,
+            ctsubjectBottomLine, ctinternalDescriptionBottomLine, ctexternalDescriptionBottomLine;
+        #endregion
+
         #region properties
         public List<Obj> companyies { get; set; }
         public List<ContactList> contactList { get; set; }
@@ -41,7 +51,7 @@ namespace LanroTra.Views
                 // The same upper-cased term is matched against ID, NAME and COMPANY in one
                 // request.
                 string selected = ((CustomStyles.CustomEntry)sender).Text.ToUpper();
-                string regex = $"&regex[ID]={selected}&regex[NAME]={selected}&regex[COMPANY]={selected}";
+                string regex = $"?regex[ID]={selected}&regex[NAME]={selected}&regex[COMPANY]={selected}";
 
                 var companyApi = new Services.RestClient<CompanyList>();
                 var result = await companyApi.Get(domain + regex);

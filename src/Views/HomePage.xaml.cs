@@ -62,8 +62,6 @@ namespace LanroTra.Views
             LoadNewTicket(string.Format("ixtevio_api/Ticket/TicketList/?Scheduled=True&PageSize={0}&DateStartString={1}&DateStopString={2}", PageSize,DateStartString,DateStopString));
             ToolbarItems.Add(new ToolbarItem("Add Ticket", "plus_icon.png", async () => await Navigation.PushAsync(new AddTicketPage()), ToolbarItemOrder.Primary, priority: 0));
 
-            // Only this constructor sets RefreshCommand. A page built through the other
-            // constructor has pull-to-refresh enabled in XAML but no command attached here.
             TicketHomePageView.RefreshCommand = new Command(() => ExecuteRefreshCommand());
         }
 
@@ -100,6 +98,7 @@ namespace LanroTra.Views
                 LoadNewTicket(string.Format("ixtevio_api/Ticket/TicketList/?Scheduled=True&PageSize={0}&DateStartString={1}&DateStopString={2}", PageSize,DateStartString,DateStopString));
             }
             ToolbarItems.Add(new ToolbarItem("Add Ticket", "plus_icon.png", async () => await Navigation.PushAsync(new AddTicketPage()), ToolbarItemOrder.Primary, priority: 0));
+            TicketHomePageView.RefreshCommand = new Command(() => ExecuteRefreshCommand());
         }
 
         private void DateStart_DateSelected(object sender, DateChangedEventArgs e)

@@ -52,6 +52,7 @@ namespace LanroTra.Views
                         Application.Current.Properties["username"] = "";
                         Application.Current.Properties["userpassword"] = "";
                         await Application.Current.SavePropertiesAsync();
+                        await ((App)Application.Current).getLocalization(result.Message);
                         IsBusy.IsVisible = false;
                         Application.Current.MainPage = new LoginPage();
                     }

@@ -1,6 +1,4 @@
-using LanroTra.CommonServices;
 using LanroTra.CustomStyles;
-using LanroTra.Data.Language;
 using LanroTra.ViewModels;
 using FFImageLoading.Forms;
 using Xamarin.Essentials;
@@ -9,15 +7,8 @@ using Xamarin.Forms.Xaml;
 
 namespace LanroTra.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class LoginPage : ContentPage
 	{
-        public LoginPage()
-		{
-			InitializeComponent();
-
-		}
-
         private DataTemplate CreateLanguageItemTemplate()
         {
             // The factory runs once per realized row, so each cell gets its own layout, image and

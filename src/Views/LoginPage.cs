@@ -6,6 +6,19 @@ using LanroTra.ViewModels;
 
 namespace LanroTra.Views {
     public partial class LoginPage : ContentPage {
+        private Image gotologin;
+        private CustomEntryWht username;
+        private CustomEntryWht userpassword;
+        private ExpenseValueBehaviour usernameValidator;
+        private ExpenseValueBehaviour passwordValidator;
+        private StackLayout languageListArea;
+        private Label SelectedlanguageName;
+        private Label versionLabel;
+        private CustomImage SelectedlanguageFlag;
+        private XLabs.Forms.Controls.CheckBox rememberMeCheckbox;
+        private CustomFrame BTN_BGColor;
+        private ListView languageListView;
+        private ContentView LanguagesListPopupView;
 
         /// <summary>
         /// Builds the sign-in layout; sign-in stays disabled until both validators report IsValid.
@@ -408,12 +421,7 @@ namespace LanroTra.Views {
             Grid.SetRow(LanguagesListPopupView, 1);
             AbsoluteLayout.SetLayoutBounds(LanguagesListPopupView, new Rectangle(0, 0, 1, 1));
             AbsoluteLayout.SetLayoutFlags(LanguagesListPopupView, AbsoluteLayoutFlags.All);
-            var languageItemLoader = new LanguageItemTemplate { root = this };
-            var languageItemTemplate = new DataTemplate(languageItemLoader.LoadDataTemplate);
-            languageItemLoader.parentValues = new object[] {
-                languageItemTemplate, languageListView, languageListStack, LanguagesListPopupView, mainGrid, scrollView, this
-            };
-            languageListView.ItemTemplate = languageItemTemplate;
+            languageListView.ItemTemplate = CreateLanguageItemTemplate();
             languageListStack.Children.Add(languageListView);
             mainGrid.Children.Add(LanguagesListPopupView);
 

@@ -1,15 +1,22 @@
-using LanroTra.ProjectClasses;
 using LanroTra.ViewModels;
-using Android.OS;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 
 namespace LanroTra.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PostponedTicketPage : ContentPage
     {
+        private CustomStyles.DatePickerCtrl postponedDate;
+        private CustomStyles.TimePickerCtrl postponedTime;
+        private CustomStyles.CustomEditor postponedCommentEditor;
+        private XLabs.Forms.Controls.CheckBox postponedmakePublicCheckbox;
+        private CustomStyles.DatePickerCtrl postponedWorklogDateInput;
+        private CustomStyles.CustomEditor postponedTimeInput;
+        private Label postponedworklogvalidationlabel;
+        private CustomStyles.CustomEditor worklogDescInput;
+        private Button postponedticketbtn;
+
         public PostponedTicketPage()
         {
             InitializeComponent();

@@ -56,7 +56,7 @@ namespace LanroTra.Views
                 var Con = new RestClient<BaseModel>();
                 var response = await Con.Get(postUri);
                 var id = response.Data;
-                if (id.Success == true)
+                if (id != null && id.Success == true)
                 {
                     DependencyService.Get<IMessage>().LongAlert(id.Message);
                     // Replaces the whole main page instead of popping it, so the user cannot

@@ -6,6 +6,19 @@ namespace LanroTra.Views
 {
     public partial class ResolveTicketPage : ContentPage
     {
+        private CustomEditor resolveSolutionEditor;
+        private XLabs.Forms.Controls.CheckBox resolvemakePublicCheckbox;
+        private StackLayout extracommentaretitle;
+        private CustomEditor extraCommentEditor;
+        private Grid extracommentarea;
+        private DatePickerCtrl resolveDateInput;
+        private CustomEditor resolveTimeInput;
+        private BoxView resolveworklogbottomline;
+        private Label resolveworklogvalidationlabel;
+        private CustomEditor resolveDescInput;
+        private ListView resolveWorkLogListView;
+        private Button resolveticketButton;
+
         /// <summary>
         /// Header and footer sit inside the ListView, so the whole form scrolls with the work-log
         /// entries. Only the 60-unit button row below stays fixed.

@@ -6,8 +6,10 @@ namespace LanroTra.Views
 {
     public partial class ResolveTicketPage : ContentPage
     {
-        private sealed partial class bd
+        private sealed partial class WorkLogTemplate
         {
+            internal ResolveTicketPage root;
+
             /// <summary>
             /// Builds one list row: a cell wrapping a white frame that shows the employee name, the
             /// ticket date, the time taken and a localized "hours" label. A new tree is returned on

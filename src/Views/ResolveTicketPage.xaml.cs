@@ -1,15 +1,11 @@
 using System;
 using LanroTra.Views;
-using LanroTra.TicketApp.Result;
 using LanroTra.Services;
 using LanroTra.Models;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Rg.Plugins.Popup.Services;
-using LanroTra.CustomControl;
-using LanroTra.Managers;
 using System.Collections.ObjectModel;
-using LanroTra.Interface;
 using LanroTra.Localization;
 using LanroTra.Helpers;
 using LanroTra.CustomStyles;

@@ -4,7 +4,6 @@ using LanroTra.Localization;
 using LanroTra.Models;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
 using XLabs.Forms.Controls;
 
@@ -32,9 +31,8 @@ namespace LanroTra.Views {
                 var TaskData = new Services.RestClient<BaseModel>();
                 var Result = await TaskData.Get(url);
                 var Data = Result.Data;
-                // Result.Data is read without a null check, so a response with no body throws here
-                // inside an async void handler.
-                if (Data.Success) {
+                // A failed call leaves Result.Data null; it gets the server error toast below.
+                if (Data != null && Data.Success) {
                     DependencyService.Get<IMessage>().LongAlert(Data.Message);
                     // Replacing MainPage drops this page and its navigation stack instead of
                     // popping back.

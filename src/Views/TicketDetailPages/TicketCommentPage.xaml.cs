@@ -6,19 +6,20 @@ using LanroTra.ViewModels;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 
 namespace LanroTra.Views.TicketDetailPages
 {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class TicketCommentPage : ContentPage
     {
         int ticketId;
         RestClient<BaseModel> baseCommentresult = new RestClient<BaseModel>();
         public System.Collections.ObjectModel.ObservableCollection<TicketComment> ticketCommentList { get; set; }
-        public List<LanroTra.Models.Object> commentEmploteeWatcherList { get; set; }
-        public List<LanroTra.Models.Object> commentContactWatcherList { get; set; }
         public List<LanroTra.Models.Obj> watcherEmlpoyees { get; set; }
         private CancellationTokenSource throttleCts = new CancellationTokenSource();
         public string Html { get; set; }
@@ -260,13 +261,9 @@ namespace LanroTra.Views.TicketDetailPages
         }
         public async void LoadSearchData(string keyword)
         {
-            RestClient<EmployeeList> searchWatchersResult = new RestClient<EmployeeList>();
-            var userid = (AppConstant.userId == null) ? "" : AppConstant.userId.ToString();
-            var username = (AppConstant.UserName == null) ? "" : AppConstant.UserName.ToString();
-            // Every request sends the current user, company and keyword; a missing user id or name
-            // is sent as an empty value rather than the text "null".
-            var obj = await searchWatchersResult.Get("/api/dynamicform/getemplyees?userid=" + userid + "&username=" + username + "&cid=" + ApiUrls.CompanyId + "&keyword=" + keyword);
-            watcherEmlpoyees = obj.data;
+            RestClient<WatcherListModel> searchWatchersResult = new RestClient<WatcherListModel>();
+            var obj = await searchWatchersResult.Get(Application.Current.Properties["host"].ToString() + "ixteVio_api/Ticket/AutoCompleteEmployeeWatcher/?searchEmployeeName=" + keyword);
+            watcherEmlpoyees = obj.Data.Item.Select(x => new Obj { label = x.Label, value = int.Parse(x.Value) }).ToList();
             this.ctwatcherListView.ItemsSource = watcherEmlpoyees;
             if (this.ctwatcherListView.IsVisible != true)
             {
@@ -276,6 +273,70 @@ namespace LanroTra.Views.TicketDetailPages
                 WatcherSection.Margin = new Thickness(0, -150, 0, 0);
             }
             
+        }
+
+        private async void GetWatcherModels(string keyword)
+        {
+            try
+            {
+                RestClient<WatcherListModel> restClient = new RestClient<WatcherListModel>();
+                // The keyword is appended to the query string unencoded, so spaces or '&' in a
+                // name reach the server as typed.
+                string uri = Application.Current.Properties["host"].ToString() + "ixteVio_api/Ticket/" + "AutoCompleteEmployeeWatcher/?searchEmployeeName=" + keyword;
+                var response = await restClient.Get(uri);
+
+                // A null response is ignored silently, leaving any earlier suggestions visible.
+                if (response != null)
+                {
+                    WatcherListModel results = response.Data;
+
+                    if (results != null)
+                    {
+                        if (results.Item.Count > 0)
+                        {
+                            watcherEmlpoyees = new System.Collections.Generic.List<Obj>();
+
+                            foreach (SelectListItem single in results.Item)
+                            {
+                                // int.Parse throws on a non-numeric Value; the empty catch below
+                                // then drops the whole result, leaving the list as it was.
+                                Obj item = new Obj() { label = single.Label, value = int.Parse(single.Value) };
+                                watcherEmlpoyees.Add(item);
+                            }
+
+                            int noOfItems = watcherEmlpoyees.Count;
+
+                            // Each row is given 30 units, so five matches make the list 150 high.
+                            ctwatcherListView.HeightRequest = noOfItems * Convert.ToDouble(30);
+
+                            ctwatcherListView.ItemsSource = watcherEmlpoyees;
+                            ctwatcherListView.IsVisible = true;
+                            // Pushes the watcher section down by the list's height so the
+                            // suggestions overlay no input; this margin is not reset when the list
+                            // is hidden.
+                            WatcherSection.Margin = new Thickness(0, ctwatcherListView.HeightRequest, 0, 0);
+                        }
+                        else
+                        {
+                            // Clearing with an empty string leaves an enumerable of zero
+                            // characters, so the list shows no rows.
+                            ctwatcherListView.ItemsSource = "";
+                            ctwatcherListView.IsVisible = false;
+                            // With no matches the server's own message is shown to the user.
+                            DependencyService.Get<IMessage>().ShortAlert(results.Message);
+                        }
+                    }
+                    else
+                    {
+                        ctwatcherListView.ItemsSource = "";
+                        ctwatcherListView.IsVisible = false;
+                        DependencyService.Get<IMessage>().ShortAlert(Localization.Localization.GetString("admin.ticketapp.server.error"));
+                    }
+                }
+            }
+            catch(Exception)
+            {
+            }
         }
 
         void CtwatcherListView_ItemSelected(object sender, SelectedItemChangedEventArgs e)

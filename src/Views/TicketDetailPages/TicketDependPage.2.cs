@@ -7,7 +7,7 @@ namespace LanroTra.Views.TicketDetailPages
 
     public partial class TicketDependPage
     {
-        private sealed partial class co
+        private sealed partial class DependencyOrderTemplate
         {
             /// <summary>
             /// Builds one cell of the dependent-ticket list: a framed grid with the ticket summary
@@ -157,8 +157,8 @@ namespace LanroTra.Views.TicketDetailPages
                 var itemCell = new cp();
                 // The nested item template gets this template's ancestors in front of the
                 // inherited chain. Indexes 0 to 5 hold the new template, list, items grid, content
-                // grid, frame and cell, and the inherited values follow from index 6 on. With 2
-                // inherited values the array has 8 slots.
+                // grid, frame and cell, and the inherited values follow from index 6 on. With 8
+                // inherited values the array has 14 slots.
                 var itemParents = new object[parentValues.Length + 6];
                 Array.Copy(parentValues, 0, itemParents, 6, parentValues.Length);
                 itemParents[0] = itemTemplate;

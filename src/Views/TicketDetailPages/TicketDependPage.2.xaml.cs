@@ -1,11 +1,28 @@
 using Refractored.XamForms.PullToRefresh;
 using Xamarin.Forms;
+using Xamarin.Forms.Internals;
 using Xamarin.Forms.PancakeView;
+using Xamarin.Forms.Xaml;
 
 namespace LanroTra.Views.TicketDetailPages
 {
     public partial class TicketDependPage : ContentPage
     {
+        private Label TitleLabel;
+        private Image infotabbutton;
+        private PancakeView worklogbtn;
+        private Image worklogtabbutton;
+        private Button DependencyMappingticketsbtn;
+        private Button DependencyOrderticketsbtn;
+        private PullToRefreshLayout TicketDependencyPullToRefresh;
+        private Grid TDMLV;
+        private ListView TicketDependencyMappingListView;
+        private Label noresultfoundDMV;
+        private Grid TDOLV;
+        private ListView TicketDependencyOrderListView;
+        private Label noresultfoundDOV;
+        private StackLayout iosdrawereffect;
+
         /// <summary>
         /// Builds the page in code; the dependency tab starts selected.
         /// </summary>
@@ -13,6 +30,7 @@ namespace LanroTra.Views.TicketDetailPages
         {
             Color themeColor = (Color)Application.Current.Resources["ThemeColor"];
 
+            NameScope.SetNameScope(this, new NameScope());
             SetValue(Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page.UseSafeAreaProperty, false);
             BackgroundColor = themeColor;
             NavigationPage.SetHasBackButton(this, false);
@@ -373,6 +391,8 @@ namespace LanroTra.Views.TicketDetailPages
                 Spacing = 0
             };
             rootGrid.Children.Add(iosdrawereffect, 0, 0);
+            // MainPage looks the overlay up by name while the menu is open.
+            ((INameScope)this).RegisterName("iosdrawereffect", iosdrawereffect);
 
             Content = rootGrid;
         }

@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using LanroTra.Helpers;
 using LanroTra.Localization;
 using LanroTra.Models;
 using LanroTra.Services;
-using LanroTra.ViewModels.TicketDetailPages;
 using Plugin.Connectivity;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -39,12 +39,7 @@ namespace LanroTra.Views.TicketDetailPages
 
 		private async Task GetTicketDependingOrder(int id)
 		{
-			var restClient = new RestClient<TicketDependencyModel>();
-			// Needs a "host" entry in the application properties; the URL is that host followed by
-			// the API path, so the host value must end with a slash.
-			string url = Application.Current.Properties["host"].ToString() + "ixteVio_api/Ticket/TicketDependingOrderList/?ticketId=" + id.ToString();
-			ResultWrapper<TicketDependencyModel> result = await restClient.Get(url);
-			TicketDependencyModel model = result.Data;
+			TicketDependencyModel model = await DependencyController.GetAllTicketDependingOrderList(id);
 			// The container grid is shown for any response, while the inner null check decides
 			// between showing the rows and showing the server's message.
 			if (model != null)
@@ -82,10 +77,7 @@ namespace LanroTra.Views.TicketDetailPages
 
 		private async Task GetTicketDependencyMapping(int id)
 		{
-			var restClient = new RestClient<TicketDependencyModel>();
-			string url = Application.Current.Properties["host"].ToString() + "ixteVio_api/Ticket/TicketDependencyMappingList/?ticketId=" + id.ToString();
-			ResultWrapper<TicketDependencyModel> result = await restClient.Get(url);
-			TicketDependencyModel model = result.Data;
+			TicketDependencyModel model = await DependencyController.GetAllTicketDependencyMappingList(id);
 			if (model != null)
 			{
 				TDMLV.IsVisible = true;

@@ -5,26 +5,22 @@ using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using LanroTra.ViewModels;
 using LanroTra.Services;
-using static LanroTra.ViewModels.TicketOptionsPageViewModel;
-using LanroTra.Models.Assist;
 
 namespace LanroTra.Views.TicketDetailPages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class TicketDependPage : ContentPage
     {
-        static TicketDependPage dependpage = null;
-        AppPageNavigationHelper appNavHleper = new AppPageNavigationHelper();
-        public TicketDependPage()
+        /// <summary>
+        /// The order-line row of an order card's nested list (DependencyOrderTemplate).
+        /// </summary>
+        private sealed class cp
         {
-            
-            InitializeComponent();
-            // A new view model per page instance, so list state is not shared between separate
-            // openings of this page.
-            BindingContext = new TicketOptionsPageViewModel();
+            internal object[] parentValues;
+            internal TicketDependPage root;
+
             // The template builds a fresh cell for each row; nothing in it may be shared between
             // rows.
-            lstDependencies.ItemTemplate = new DataTemplate(() =>
+            internal object LoadDataTemplate()
             {
                 Grid grid = new Grid();
                 grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
@@ -55,10 +51,7 @@ namespace LanroTra.Views.TicketDetailPages
                     SelectedItemBackgroundColor = Color.White,
                     View = grid
                 };
-            });
-           
-
+            }
         }
-
      }
 }

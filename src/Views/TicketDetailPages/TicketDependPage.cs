@@ -1,4 +1,3 @@
-using Android.Runtime;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq.Expressions;
 using System.Resources;
@@ -9,8 +8,10 @@ namespace LanroTra.Views.TicketDetailPages
 {
     public partial class TicketDependPage : global::Xamarin.Forms.ContentPage
     {
-        private sealed partial class cn
+        private sealed partial class DependencyMappingTemplate
         {
+            internal object[] parentValues;
+            internal global::LanroTra.Views.TicketDetailPages.TicketDependPage root;
     	/// <summary>
     	/// Builds one fresh card cell per call, so rows never share view instances. Bindings use
     	/// each row's own binding context.
@@ -103,9 +104,9 @@ namespace LanroTra.Views.TicketDetailPages
     		// wins over any later parent and over the application resources.
     		foreach (var parent in parentValues)
     		{
-    			// Checking IsResourcesCreated before reading Resources avoids creating an empty
-    			// dictionary on every parent that never declared one.
-    			if (parent is global::Xamarin.Forms.IResourcesProvider provider && provider.IsResourcesCreated && provider.Resources.TryGetValue(key, out var value))
+    			// Only elements hold resources here; reading Resources creates an empty dictionary on
+    			// a parent that never declared one.
+    			if (parent is global::Xamarin.Forms.VisualElement provider && provider.Resources.TryGetValue(key, out var value))
     				return value;
     		}
     		// This runs only when no parent in parentValues holds the key. The indexer throws if
@@ -114,11 +115,11 @@ namespace LanroTra.Views.TicketDetailPages
     		return global::Xamarin.Forms.Application.Current.Resources[key];
     	}
         }
-        private sealed partial class co
+        private sealed partial class DependencyOrderTemplate
         {
             internal object[] parentValues;
             internal global::LanroTra.Views.TicketDetailPages.TicketDependPage root;
-            public co() {}
+            public DependencyOrderTemplate() {}
         }
     }
 }

@@ -1,4 +1,3 @@
-using LanroTra.CustomeControls;
 using LanroTra.Helpers;
 using LanroTra.Localization;
 using LanroTra.Models;
@@ -45,24 +44,22 @@ namespace LanroTra.Views.TicketDetailPages
         {
             // OnAppearing runs again each time this page comes back into view, so both the flag
             // and the depending-order list are reset then.
-            TicketType = false;
+            TicketType = true;
             await GetAllTicketDependingOrderList(ticketId);
         }
         private async Task GetAllTicketDependingOrderList(int id)
         {
-            TicketDependingOrder = await DependencyController.GetAllTicketDependingOrderList(id);
+            await GetTicketDependingOrder(id);
             // Only one of the two list containers is shown at a time; each loader sets both flags
             // so the visible one always matches the list just loaded.
             TDOLV.IsVisible = true;
             TDMLV.IsVisible = false;
-            TicketDependencyOrderListView.ItemsSource = TicketDependingOrder;
         }
         private async Task GetAllTicketDependencyMappingList(int id)
         {
-            TicketDependencyMapping = await DependencyController.GetAllTicketDependencyMappingList(id);
+            await GetTicketDependencyMapping(id);
             TDOLV.IsVisible = false;
             TDMLV.IsVisible = true;
-            TicketDependencyMappingListView.ItemsSource = TicketDependencyMapping;
         }
         private async void DependencyMappingticketsbtn_Clicked(object sender, EventArgs e)
         {

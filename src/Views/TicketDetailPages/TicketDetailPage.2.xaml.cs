@@ -1,6 +1,4 @@
 using LanroTra.CustomStyles;
-using LanroTra.Model;
-using LanroTra.Model.Annotations;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

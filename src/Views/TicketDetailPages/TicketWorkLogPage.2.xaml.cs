@@ -1,11 +1,4 @@
-using LanroTra.Models.CannedResponse;
-using LanroTra.Models.SupplierRating;
-using LanroTra.Models.TicketManagement;
-using LanroTra.Popup;
 using LanroTra.Services;
-using LanroTra.Services.Interface;
-using LanroTra.Services.Network;
-using LanroTra.Services.Notification;
 using Newtonsoft.Json;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Essentials;
@@ -14,7 +7,6 @@ using Xamarin.Forms.Xaml;
 
 namespace LanroTra.Views.TicketDetailPages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class TicketWorkLogPage : ContentPage
     {
         /// <summary>

@@ -1,0 +1,8 @@
+namespace LanroTra.CustomStyles
+{
+    public enum PageOrientation
+    {
+        Vertical,
+        Horizontal
+    }
+}

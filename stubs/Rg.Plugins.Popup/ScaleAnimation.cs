@@ -1,0 +1,35 @@
+// Stand-in for the Rg.Plugins.Popup package: the animation settings a popup page carries (set from XAML).
+using Rg.Plugins.Popup.Contracts;
+using Rg.Plugins.Popup.Enums;
+using Xamarin.Forms;
+
+namespace Rg.Plugins.Popup.Contracts
+{
+    public interface IPopupAnimation
+    {
+    }
+}
+
+namespace Rg.Plugins.Popup.Enums
+{
+    public enum MoveAnimationOptions
+    {
+        Center
+    }
+}
+
+namespace Rg.Plugins.Popup.Animations
+{
+    public class ScaleAnimation : IPopupAnimation
+    {
+        public uint DurationIn { get; set; }
+        public uint DurationOut { get; set; }
+        public Easing EasingIn { get; set; }
+        public Easing EasingOut { get; set; }
+        public bool HasBackgroundAnimation { get; set; }
+        public MoveAnimationOptions PositionIn { get; set; }
+        public MoveAnimationOptions PositionOut { get; set; }
+        public double ScaleIn { get; set; }
+        public double ScaleOut { get; set; }
+    }
+}
