@@ -3,7 +3,8 @@ using Xamarin.Forms;
 namespace LanroTra.Behaviors
 {
     /// <summary>
-    /// Marks an entry valid while it holds any text; triggers bind to IsValid.
+    /// Marks an entry valid once it holds a value, even an emptied one (the pages tell the user
+    /// about empty fields themselves); triggers bind to IsValid.
     /// </summary>
     public class ExpenseValueBehaviour : Behavior<Entry>
     {
@@ -15,7 +16,7 @@ namespace LanroTra.Behaviors
         {
             base.OnAttachedTo(bindable);
             bindable.TextChanged += OnTextChanged;
-            IsValid = !string.IsNullOrEmpty(bindable.Text);
+            IsValid = bindable.Text != null;
         }
 
         protected override void OnDetachingFrom(Entry bindable)
@@ -26,7 +27,7 @@ namespace LanroTra.Behaviors
 
         private void OnTextChanged(object sender, TextChangedEventArgs e)
         {
-            IsValid = !string.IsNullOrEmpty(e.NewTextValue);
+            IsValid = e.NewTextValue != null;
         }
     }
 }

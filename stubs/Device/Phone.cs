@@ -107,8 +107,9 @@ namespace HeadlessDevice
             return current;
         }
 
-        // Closes the app (as a phone does when the user leaves it) and opens it anew with `new App()`.
-        public void Restart()
+        // Closes the app (as a phone does when the user leaves it) and opens it anew with `new App()`;
+        // with wipe, the app's storage (Properties, documents) is cleared first, as for a new install.
+        public void Restart(bool wipe = false)
         {
             lock (commandLock)
             {
@@ -131,8 +132,19 @@ namespace HeadlessDevice
                         foreach (var page in Enumerable.Reverse(shown))
                             ((IPageController)page).SendDisappearing();
                         shown = new List<Page>();
+                        App = null;
                     });
                 }
+                if (wipe)
+                {
+                    foreach (var file in Directory.GetFiles(DataDir))
+                        File.Delete(file);
+                    foreach (var folder in Directory.GetDirectories(DataDir))
+                        Directory.Delete(folder, true);
+                    attached = null;
+                }
+                // A new app process has none of the texts the old one cached in memory.
+                LanroTra.App.LocalizationData = null;
                 Ui.Invoke(() =>
                 {
                     try
@@ -311,6 +323,14 @@ namespace HeadlessDevice
             // or selects the row of a list it lies in.
             for (Element e = element; e != null && !(e is Page); e = e.Parent)
             {
+                if (e is Cell || e is ItemsView)
+                    break;
+                // Text inside a SwipeItemView (a swiped row's Edit/Delete) invokes that swipe item.
+                if (e is ISwipeItem swipeItem)
+                {
+                    swipeItem.OnInvoked();
+                    return null;
+                }
                 if (e is View view && ScreenText.HasTap(view))
                 {
                     if (!view.IsEnabled)
@@ -409,6 +429,10 @@ namespace HeadlessDevice
                 return "date <name> <yyyy-MM-dd>";
             Focus(picker, true);
             picker.Date = date;
+            // A date picker that can show "no date" (NullableDate) now has one, even when it is the date it held.
+            var nullable = picker.GetType().GetProperty("NullableDate", typeof(DateTime?));
+            if (nullable != null && nullable.CanWrite)
+                nullable.SetValue(picker, date);
             Focus(picker, false);
             return null;
         }

@@ -141,6 +141,11 @@ namespace HeadlessDevice
 
     public sealed class PhoneInfo : DeviceInfo
     {
+        public PhoneInfo()
+        {
+            CurrentOrientation = DeviceOrientation.Portrait;
+        }
+
         public override Size PixelScreenSize => new Size(1080, 1920);
 
         public override Size ScaledScreenSize => new Size(360, 640);

@@ -27,15 +27,23 @@ namespace LanroTra.Tests
 
         public string DataDir { get; private set; }
 
-        public async Task InitializeAsync()
+        public Task InitializeAsync()
         {
+            DataDir = Path.Combine(Path.GetTempPath(), "lanrotra-tests-" + Guid.NewGuid().ToString("N"));
+            Phone = Phone.Start(DataDir);
+            return Task.CompletedTask;
+        }
+
+        // A new server in the seed's state and a new install of the app on the phone: the host page.
+        public void Fresh()
+        {
+            Server?.StopAsync().GetAwaiter().GetResult();
             Server = TicketServer.Build(new[] { "--urls", "http://127.0.0.1:0" });
-            await Server.StartAsync();
+            Server.StartAsync().GetAwaiter().GetResult();
             var url = new Uri(Server.Urls.First());
             BaseUrl = url.GetLeftPart(UriPartial.Authority) + "/";
             HostAndPort = url.Host + ":" + url.Port;
-            DataDir = Path.Combine(Path.GetTempPath(), "lanrotra-tests-" + Guid.NewGuid().ToString("N"));
-            Phone = Phone.Start(DataDir);
+            Phone.Restart(wipe: true);
         }
 
         public async Task DisposeAsync()
@@ -44,6 +52,28 @@ namespace LanroTra.Tests
             if (Server != null)
                 await Server.StopAsync();
             try { Directory.Delete(DataDir, true); } catch (IOException) { }
+        }
+
+        // A fresh server and app that connects and signs in: answers the screen after the sign-in tap.
+        public string SignIn(string user = "jan", string password = "welkom01")
+        {
+            Fresh();
+            Phone.Do("type HostEntry " + HostAndPort);
+            Phone.Do("tap hostbtn");
+            Phone.Do("type username " + user);
+            Phone.Do("type userpassword " + password);
+            return Phone.Do("tap " + T("admin.ticketapp.signinbtn"));
+        }
+
+        // The app's text for a key, in the language it has loaded.
+        public string T(string key) => Phone.Ui.Invoke(() => LanroTra.Localization.Localization.GetString(key));
+
+        // Runs a command and answers the last toast it showed, or null.
+        public string Toast(string command)
+        {
+            int seen = Phone.Log.Count;
+            Phone.Do(command);
+            return Phone.Log.Skip(seen).LastOrDefault(l => l.StartsWith("toast: "))?.Substring("toast: ".Length);
         }
 
         // GETs a path of the server directly (not through the app), e.g. to learn the texts it serves.

@@ -1,8 +1,9 @@
 // First start of the app on a fresh phone: host page, connect to the server, login page in the
 // server's texts, and a restart that remembers the host.
 using System.Collections.Generic;
-using System.Threading.Tasks;
+using System.Linq;
 using System.Text.Json;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace LanroTra.Tests
@@ -18,9 +19,11 @@ namespace LanroTra.Tests
         }
 
         [Fact]
-        public async Task FreshStartShowsHostPageThenConnectLeadsToLoginAndRestartKeepsIt()
+        public async Task FreshInstallShowsHostPageThenConnectLeadsToLoginAndRestartKeepsIt()
         {
             var phone = f.Phone;
+            int errorsBefore = phone.Errors.Count;
+            f.Fresh();
             Assert.StartsWith("== HostPage", phone.Screen());
 
             phone.Do("type HostEntry " + f.HostAndPort);
@@ -37,7 +40,7 @@ namespace LanroTra.Tests
             screen = phone.Screen();
             Assert.StartsWith("== LoginPage", screen);
             Assert.DoesNotContain("admin.ticketapp.", screen);
-            Assert.Empty(phone.Errors);
+            Assert.Empty(phone.Errors.Skip(errorsBefore));
         }
     }
 }

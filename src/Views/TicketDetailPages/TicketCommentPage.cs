@@ -10,7 +10,11 @@ namespace LanroTra.Views.TicketDetailPages
     {
         private Grid tcMainGrid;
         private Label TitleLabel;
+        private Image infotabbutton;
         private PancakeView worklogbtn;
+        private Image worklogtabbutton;
+        private Image commenttabbutton;
+        private Image dependencytabbutton;
         private CustomEditor commentsEditor;
         private Button AddCommentBTN;
         private CustomEntry txtwatcherEmployee;
@@ -238,8 +242,16 @@ namespace LanroTra.Views.TicketDetailPages
                 Orientation = StackOrientation.Horizontal,
                 Spacing = 0
             };
-            PancakeView CreateTab(Thickness margin, bool selected, string icon, System.EventHandler tapped)
+            PancakeView CreateTab(Thickness margin, bool selected, string icon, System.EventHandler tapped, out Image tabImage)
             {
+                tabImage = new Image
+                {
+                    BackgroundColor = selected ? themeColor : Color.White,
+                    HorizontalOptions = LayoutOptions.Center,
+                    Source = ImageSource.FromFile(icon),
+                    VerticalOptions = LayoutOptions.Center,
+                    WidthRequest = 40
+                };
                 var tab = new PancakeView
                 {
                     Margin = margin,
@@ -251,14 +263,7 @@ namespace LanroTra.Views.TicketDetailPages
                     HeightRequest = 50,
                     HorizontalOptions = LayoutOptions.FillAndExpand,
                     MinimumHeightRequest = 50,
-                    Content = new Image
-                    {
-                        BackgroundColor = selected ? themeColor : Color.White,
-                        HorizontalOptions = LayoutOptions.Center,
-                        Source = ImageSource.FromFile(icon),
-                        VerticalOptions = LayoutOptions.Center,
-                        WidthRequest = 40
-                    }
+                    Content = tabImage
                 };
                 var tap = new TapGestureRecognizer { NumberOfTapsRequired = 1 };
                 tap.Tapped += tapped;
@@ -266,10 +271,10 @@ namespace LanroTra.Views.TicketDetailPages
                 tabButtonsLayout.Children.Add(tab);
                 return tab;
             }
-            CreateTab(new Thickness(6, 6, 3, 6), false, "infotabicon", infotabbutton_Clicked);
-            worklogbtn = CreateTab(new Thickness(3, 6, 3, 6), false, "worklogicon", worklogtabbutton_Clicked);
-            CreateTab(new Thickness(3, 6, 3, 6), true, "commenttabicon_white", commenttabbutton_Clicked);
-            CreateTab(new Thickness(3, 6, 6, 6), false, "dependencytabicon", dependencytabbutton_Clicked);
+            CreateTab(new Thickness(6, 6, 3, 6), false, "infotabicon", infotabbutton_Clicked, out infotabbutton);
+            worklogbtn = CreateTab(new Thickness(3, 6, 3, 6), false, "worklogicon", worklogtabbutton_Clicked, out worklogtabbutton);
+            CreateTab(new Thickness(3, 6, 3, 6), true, "commenttabicon_white", commenttabbutton_Clicked, out commenttabbutton);
+            CreateTab(new Thickness(3, 6, 6, 6), false, "dependencytabicon", dependencytabbutton_Clicked, out dependencytabbutton);
             contentGrid.Children.Add(tabButtonsLayout, 0, 1);
 
             commentparentbgheight = new StackLayout
@@ -466,6 +471,7 @@ namespace LanroTra.Views.TicketDetailPages
 
             Content = tcMainGrid;
         }
+
         /// <summary>
         /// Builds the row template for the watcher suggestion list: one gray label bound to the
         /// item's "label" member, with a one-pixel separator.

@@ -10,6 +10,7 @@ namespace LanroTra.Views.TicketDetailPages
     {
         private Label TitleLabel;
         private PancakeView worklogbtn;
+        private DatePickerCtrl worklogDateInput;
         private CustomEditor worklogTimeInput;
         private BoxView worklogbottomline;
         private Label worklogvalidationlabel;
@@ -21,6 +22,7 @@ namespace LanroTra.Views.TicketDetailPages
         private DatePickerCtrl worklogDatePopupInput;
         private CustomEditor worklogTimePopupInput;
         private Label worklogpopupvalidationlabel;
+        private CustomEditor worklogDescPopupInput;
 
         /// <summary>
         /// Builds the page in code; the work log tab starts selected. The add form and its
@@ -267,7 +269,7 @@ namespace LanroTra.Views.TicketDetailPages
             addLayout.SetBinding(VisualElement.IsVisibleProperty, "addworklogStackLayOut");
             addLayout.Children.Add(CreateSectionHeader("collapseicon"));
 
-            var worklogDateInput = CreateDatePicker();
+            worklogDateInput = CreateDatePicker();
             worklogDateInput.SetBinding(DatePicker.DateProperty, "WorklogDateInput", BindingMode.TwoWay);
             addLayout.Children.Add(CreateFieldGrid("dateicon", worklogDateInput, CreateBottomLine()));
 
@@ -358,7 +360,7 @@ namespace LanroTra.Views.TicketDetailPages
             worklogpopupvalidationlabel = CreateValidationLabel();
             popupStack.Children.Add(CreateFieldGrid("timeicon", worklogTimePopupInput, CreateBottomLine(), worklogpopupvalidationlabel));
 
-            var worklogDescPopupInput = CreateEditor("admin.ticketapp.worklog.description.placeholder", 70, "EditDescription");
+            worklogDescPopupInput = CreateEditor("admin.ticketapp.worklog.description.placeholder", 70, "EditDescription");
             popupStack.Children.Add(CreateFieldGrid("pencilicon", worklogDescPopupInput, CreateBottomLine()));
 
             var popupButtonsGrid = new Grid { Margin = new Thickness(0, 10, 0, 0), ColumnSpacing = 10 };

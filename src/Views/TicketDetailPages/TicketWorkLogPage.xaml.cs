@@ -16,7 +16,6 @@ namespace LanroTra.Views.TicketDetailPages
     {
         private int ticketid;
         public List<WorkLogs> workLogList { get; set; }
-        public List<Models.Object> mobj { get; set; }
         RestClient<BaseModel> baseWorkLogresult = new RestClient<BaseModel>();
         bool IsValid;
         TicketDetailModel TicketDetailModel;
