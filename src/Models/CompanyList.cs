@@ -12,14 +12,6 @@ namespace LanroTra.Models
 	}
 
 	/// <summary>
-	/// Employees found by a search; each row is a label/value Obj.
-	/// </summary>
-	public class EmployeeList
-	{
-		public List<Obj> data { get; set; }
-	}
-
-	/// <summary>
 	/// The contacts, internal companies and delivery addresses a new ticket can name for a company.
 	/// </summary>
 	public class GetTicketInfoModel

@@ -20,7 +20,7 @@ namespace LanroTra.Tests
             phone = fixture.Phone;
         }
 
-        private string T(string key) => phone.Ui.Invoke(() => LanroTra.Localization.Localization.GetString(key));
+        private string T(string key) => f.T(key);
 
         // Starts the app anew, signs in as jan when asked, and taps the plus icon of the home page.
         private string OpenAddTicket()
@@ -29,14 +29,6 @@ namespace LanroTra.Tests
             screen = phone.Do("tap plus_icon");
             Assert.StartsWith("== AddTicketPage", screen);
             return screen;
-        }
-
-        // The toast that a command showed, or null.
-        private string Toast(string command)
-        {
-            int seen = phone.Log.Count;
-            phone.Do(command);
-            return phone.Log.Skip(seen).LastOrDefault(l => l.StartsWith("toast: "));
         }
 
         [Fact]
@@ -92,10 +84,10 @@ namespace LanroTra.Tests
 
             // A typed company that was not chosen leaves the contact and address lists empty.
             phone.Do("type ctcompany Bakkerij");
-            Assert.Equal("toast: " + T("admin.ticketapp.required.internalcompanyid"), Toast("tap AddTicketBTN"));
+            Assert.Equal(T("admin.ticketapp.required.internalcompanyid"), f.Toast("tap AddTicketBTN"));
 
             phone.Do("select ctcompanyListView 0");
-            Assert.Equal("toast: " + T("admin.ticketapp.required.subject"), Toast("tap AddTicketBTN"));
+            Assert.Equal(T("admin.ticketapp.required.subject"), f.Toast("tap AddTicketBTN"));
             Assert.StartsWith("== AddTicketPage", phone.Screen());
 
             phone.Do("back");

@@ -30,7 +30,7 @@ namespace LanroTra.Tests
             phone = fixture.Phone;
         }
 
-        private string T(string key) => phone.Ui.Invoke(() => LanroTra.Localization.Localization.GetString(key));
+        private string T(string key) => f.T(key);
 
         // Starts the app anew, signs in as jan when asked, and opens the comment tab of a ticket.
         private string OpenComments(string ticket)

@@ -240,10 +240,10 @@ namespace LanroTra.Views.TicketDetailPages
                     cts.Cancel();
                     // Debounce: the search runs only after 1500 ms with no further qualifying
                     // keystroke. OnlyOnRanToCompletion drops cancelled delays, and the captured
-                    // synchronization context brings LoadSearchData back to the UI thread so it
+                    // synchronization context brings GetWatcherModels back to the UI thread so it
                     // may touch views.
                     Task.Delay(TimeSpan.FromMilliseconds(1500), throttleCts.Token)
-                    .ContinueWith(delegate { LoadSearchData(txtkeyword);}, 
+                    .ContinueWith(delegate { GetWatcherModels(txtkeyword);}, 
                         CancellationToken.None, 
                         TaskContinuationOptions.OnlyOnRanToCompletion, 
                         TaskScheduler.FromCurrentSynchronizationContext());
