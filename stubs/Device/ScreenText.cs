@@ -451,6 +451,9 @@ namespace HeadlessDevice
         {
             if (label.FormattedText != null)
                 return string.Concat(label.FormattedText.Spans.Select(s => s.Text));
+            // A phone draws an HTML label as formatted text: here its tags go and its entities are decoded.
+            if (label.TextType == TextType.Html && label.Text != null)
+                return System.Net.WebUtility.HtmlDecode(System.Text.RegularExpressions.Regex.Replace(label.Text, "<[^>]*>", ""));
             return label.Text;
         }
 

@@ -54,7 +54,7 @@ namespace LanroTra.Tests
             Assert.Contains("Label[CellPhoneNumber] \"06-12345678\"", screen);
             Assert.Contains("Label[AssigneeName] \"Jan de Vries\"", screen);
             Assert.Contains("Label[Subject] \"Oven slaat af tijdens het bakken\"", screen);
-            Assert.Contains("<b>20 minuten</b>", screen);
+            Assert.Contains("\"Oven 2 slaat na ongeveer 20 minuten af. Foutcode E4 op het display.\"", screen);
             Assert.Contains("Label[StartDate]", screen);
             Assert.Contains("[0] \"Jan de Vries\"", screen);
             Assert.Contains("\"foutcode-e4.png\"", screen);
