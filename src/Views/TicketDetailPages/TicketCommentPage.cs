@@ -3,6 +3,7 @@ using LanroTra.CustomStyles;
 using Xamarin.Forms;
 using Xamarin.Forms.PancakeView;
 using Xamarin.Forms.Xaml;
+using static LanroTra.Views.TicketDetailPages.TicketPageLayout;
 
 namespace LanroTra.Views.TicketDetailPages
 {
@@ -46,33 +47,6 @@ namespace LanroTra.Views.TicketDetailPages
         private void InitializeComponent()
         {
             Color themeColor = GetThemeColor();
-            string Translate(string key) =>
-                (string)((IMarkupExtension)new LanroTra.Localization.Localization { Localizationkey = key }).ProvideValue(null);
-
-            Grid CreateSectionHeader(string key, string icon, System.EventHandler tapped, out ImageButton collapseButton)
-            {
-                var headerGrid = new Grid { Padding = new Thickness(10, 5) };
-                headerGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
-                headerGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(40) });
-                headerGrid.Children.Add(new Label
-                {
-                    FontAttributes = FontAttributes.Bold,
-                    FontSize = 18,
-                    Text = key == null ? null : Translate(key),
-                    TextColor = themeColor,
-                    VerticalOptions = LayoutOptions.Center
-                }, 0, 0);
-                collapseButton = new ImageButton
-                {
-                    BackgroundColor = Color.Transparent,
-                    HeightRequest = 30,
-                    Source = ImageSource.FromFile(icon),
-                    WidthRequest = 30
-                };
-                collapseButton.Clicked += tapped;
-                headerGrid.Children.Add(collapseButton, 1, 0);
-                return headerGrid;
-            }
 
             CustomEditor CreateEditor(double height, string path)
             {
@@ -152,130 +126,17 @@ namespace LanroTra.Views.TicketDetailPages
                 return attachmentList;
             }
 
-            BoxView CreateBottomLine() => new BoxView
-            {
-                BackgroundColor = themeColor,
-                HeightRequest = 1.5,
-                HorizontalOptions = LayoutOptions.Fill,
-                VerticalOptions = LayoutOptions.End
-            };
-
-            SetValue(Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page.UseSafeAreaProperty, false);
-            BackgroundColor = themeColor;
-            NavigationPage.SetHasBackButton(this, false);
-            NavigationPage.SetHasNavigationBar(this, false);
-
-            tcMainGrid = new Grid
-            {
-                BackgroundColor = themeColor,
-                HorizontalOptions = LayoutOptions.Fill,
-                RowSpacing = 0,
-                VerticalOptions = LayoutOptions.Fill
-            };
-
-            Thickness contentPadding = default(Thickness);
-            if (Device.RuntimePlatform == Device.Android)
-            {
-                contentPadding = new Thickness(0, 20, 0, 0);
-            }
-            else if (Device.RuntimePlatform == Device.iOS)
-            {
-                contentPadding = new Thickness(0, 15, 0, 0);
-            }
-
-            var contentGrid = new Grid
-            {
-                BackgroundColor = themeColor,
-                ColumnSpacing = 0,
-                HorizontalOptions = LayoutOptions.Fill,
-                RowSpacing = 0,
-                VerticalOptions = LayoutOptions.Fill,
-                Padding = contentPadding
-            };
-            contentGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(60) });
-            contentGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(60) });
+            var parts = TicketPageLayout.Build(this, themeColor, TicketPageLayout.Tab.Comment, backbutton_Clicked,
+                infotabbutton_Clicked, worklogtabbutton_Clicked, commenttabbutton_Clicked, dependencytabbutton_Clicked);
+            tcMainGrid = parts.Root;
+            Grid contentGrid = parts.Content;
             contentGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Star });
-
-            // Header: back button and title
-            var headerGrid = new Grid
-            {
-                BackgroundColor = themeColor,
-                RowSpacing = 0
-            };
-            headerGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Star });
-            headerGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(60) });
-            headerGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
-
-            var backButton = new ImageButton
-            {
-                Margin = new Thickness(5),
-                Padding = new Thickness(13),
-                BackgroundColor = Color.Transparent,
-                HeightRequest = 50,
-                HorizontalOptions = LayoutOptions.Center,
-                Source = ImageSource.FromFile("backbuttonicon"),
-                VerticalOptions = LayoutOptions.Center,
-                WidthRequest = 50
-            };
-            backButton.Clicked += backbutton_Clicked;
-            headerGrid.Children.Add(backButton, 0, 0);
-
-            TitleLabel = new Label
-            {
-                FontAttributes = FontAttributes.Bold,
-                FontSize = 18,
-                HorizontalOptions = LayoutOptions.Fill,
-                HorizontalTextAlignment = TextAlignment.Start,
-                LineBreakMode = LineBreakMode.TailTruncation,
-                MaxLines = 1,
-                TextColor = Color.White,
-                VerticalOptions = LayoutOptions.Center
-            };
-            headerGrid.Children.Add(TitleLabel, 1, 0);
-            contentGrid.Children.Add(headerGrid, 0, 0);
-
-            // Tabs: info, work log, comments (selected), dependencies
-            var tabButtonsLayout = new StackLayout
-            {
-                BackgroundColor = Color.White,
-                HorizontalOptions = LayoutOptions.Fill,
-                Orientation = StackOrientation.Horizontal,
-                Spacing = 0
-            };
-            PancakeView CreateTab(Thickness margin, bool selected, string icon, System.EventHandler tapped, out Image tabImage)
-            {
-                tabImage = new Image
-                {
-                    BackgroundColor = selected ? themeColor : Color.White,
-                    HorizontalOptions = LayoutOptions.Center,
-                    Source = ImageSource.FromFile(icon),
-                    VerticalOptions = LayoutOptions.Center,
-                    WidthRequest = 40
-                };
-                var tab = new PancakeView
-                {
-                    Margin = margin,
-                    Padding = new Thickness(5),
-                    BackgroundColor = selected ? themeColor : Color.White,
-                    BorderColor = themeColor,
-                    BorderThickness = 3f,
-                    CornerRadius = new CornerRadius(8),
-                    HeightRequest = 50,
-                    HorizontalOptions = LayoutOptions.FillAndExpand,
-                    MinimumHeightRequest = 50,
-                    Content = tabImage
-                };
-                var tap = new TapGestureRecognizer { NumberOfTapsRequired = 1 };
-                tap.Tapped += tapped;
-                tab.GestureRecognizers.Add(tap);
-                tabButtonsLayout.Children.Add(tab);
-                return tab;
-            }
-            CreateTab(new Thickness(6, 6, 3, 6), false, "infotabicon", infotabbutton_Clicked, out infotabbutton);
-            worklogbtn = CreateTab(new Thickness(3, 6, 3, 6), false, "worklogicon", worklogtabbutton_Clicked, out worklogtabbutton);
-            CreateTab(new Thickness(3, 6, 3, 6), true, "commenttabicon_white", commenttabbutton_Clicked, out commenttabbutton);
-            CreateTab(new Thickness(3, 6, 6, 6), false, "dependencytabicon", dependencytabbutton_Clicked, out dependencytabbutton);
-            contentGrid.Children.Add(tabButtonsLayout, 0, 1);
+            TitleLabel = parts.Title;
+            infotabbutton = parts.InfoImage;
+            worklogbtn = parts.WorkLogTab;
+            worklogtabbutton = parts.WorkLogImage;
+            commenttabbutton = parts.CommentImage;
+            dependencytabbutton = parts.DependencyImage;
 
             commentparentbgheight = new StackLayout
             {
@@ -288,12 +149,12 @@ namespace LanroTra.Views.TicketDetailPages
             // Add form, or only its header while collapsed
             var collapsedLayout = new StackLayout { BackgroundColor = Color.White };
             collapsedLayout.SetBinding(VisualElement.IsVisibleProperty, "collapseButtonStackLayOut");
-            collapsedLayout.Children.Add(CreateSectionHeader("admin.ticketapp.ticketcomment", "expandicon", Collapse_Button_Clicked, out expandCommentButton));
+            collapsedLayout.Children.Add(CreateSectionHeader(themeColor, Translate("admin.ticketapp.ticketcomment"), "expandicon", Collapse_Button_Clicked, out expandCommentButton));
             commentparentbgheight.Children.Add(collapsedLayout);
 
             var addLayout = new StackLayout { BackgroundColor = Color.White, Padding = new Thickness(10, 0, 10, 5), Spacing = 0 };
             addLayout.SetBinding(VisualElement.IsVisibleProperty, "addCommentStackLayOut");
-            addLayout.Children.Add(CreateSectionHeader("admin.ticketapp.ticketcomment", "collapseicon", Collapse_Button_Clicked, out collapseCommentButton));
+            addLayout.Children.Add(CreateSectionHeader(themeColor, Translate("admin.ticketapp.ticketcomment"), "collapseicon", Collapse_Button_Clicked, out collapseCommentButton));
 
             commentsEditor = CreateEditor(80, "Comment");
             commentsEditor.TextChanged += credential_TextChange;
@@ -321,17 +182,17 @@ namespace LanroTra.Views.TicketDetailPages
             AddCommentBTN.Clicked += addComments_Button_Clicked;
             addLayout.Children.Add(AddCommentBTN);
             commentparentbgheight.Children.Add(addLayout);
-            commentparentbgheight.Children.Add(CreateBottomLine());
+            commentparentbgheight.Children.Add(CreateBottomLine(themeColor));
 
             // Watchers: search an employee to add, employee watchers (swipe to remove), contacts
             var collapsedWatcherLayout = new StackLayout { BackgroundColor = Color.White };
             collapsedWatcherLayout.SetBinding(VisualElement.IsVisibleProperty, "collapseWatcherButtonStackLayOut");
-            collapsedWatcherLayout.Children.Add(CreateSectionHeader(null, "expandicon", Collapse_WatcherButton_Clicked, out expandWatcherButton));
+            collapsedWatcherLayout.Children.Add(CreateSectionHeader(themeColor, null, "expandicon", Collapse_WatcherButton_Clicked, out expandWatcherButton));
             commentparentbgheight.Children.Add(collapsedWatcherLayout);
 
             var watcherLayout = new StackLayout { BackgroundColor = Color.White, Padding = new Thickness(10, 0, 10, 5), Spacing = 0 };
             watcherLayout.SetBinding(VisualElement.IsVisibleProperty, "watcherCommentStackLayOut");
-            watcherLayout.Children.Add(CreateSectionHeader(null, "collapseicon", Collapse_WatcherButton_Clicked, out collapseWatcherButton));
+            watcherLayout.Children.Add(CreateSectionHeader(themeColor, null, "collapseicon", Collapse_WatcherButton_Clicked, out collapseWatcherButton));
 
             txtwatcherEmployee = new CustomEntry
             {
@@ -351,7 +212,7 @@ namespace LanroTra.Views.TicketDetailPages
                 Children =
                 {
                     new Image { HeightRequest = 30, Source = ImageSource.FromFile("usericon"), VerticalOptions = LayoutOptions.Center, WidthRequest = 30 },
-                    new StackLayout { HorizontalOptions = LayoutOptions.FillAndExpand, Spacing = 0, Children = { txtwatcherEmployee, CreateBottomLine() } }
+                    new StackLayout { HorizontalOptions = LayoutOptions.FillAndExpand, Spacing = 0, Children = { txtwatcherEmployee, CreateBottomLine(themeColor) } }
                 }
             });
 
@@ -378,7 +239,7 @@ namespace LanroTra.Views.TicketDetailPages
             WatcherSection.Children.Add(CommentWatcherContactListView);
             watcherLayout.Children.Add(WatcherSection);
             commentparentbgheight.Children.Add(watcherLayout);
-            commentparentbgheight.Children.Add(CreateBottomLine());
+            commentparentbgheight.Children.Add(CreateBottomLine(themeColor));
 
             // Comment list; pull to refresh reloads it (RefreshCommand is set by the constructor)
             commentTicketListView = new StackLayout
@@ -403,70 +264,15 @@ namespace LanroTra.Views.TicketDetailPages
             commentparentbgheight.Children.Add(commentTicketListView);
             contentGrid.Children.Add(commentparentbgheight, 0, 2);
 
-            tcMainGrid.Children.Add(contentGrid, 0, 0);
-
             // Edit popup over the whole page
-            var popupLayout = new StackLayout
-            {
-                Padding = new Thickness(20),
-                BackgroundColor = Color.FromRgba(0, 0, 0, 0.5)
-            };
-            popupLayout.SetBinding(VisualElement.IsVisibleProperty, "EditCommentPopUpVisible");
-
-            commentsEditorPopup = new StackLayout { Spacing = 0 };
-            commentsEditorPopup.Children.Add(new Label
-            {
-                FontAttributes = FontAttributes.Bold,
-                FontSize = 18,
-                HorizontalTextAlignment = TextAlignment.Center,
-                Text = Translate("admin.ticketapp.ticketcomment"),
-                TextColor = themeColor
-            });
             commentsEditorPopupInput = CreateEditor(100, "EditComment");
-            commentsEditorPopup.Children.Add(commentsEditorPopupInput);
             var editMakePublicRow = CreateMakePublicRow("EditMakePublic", EditMakepubliccheckbox_label_tap, out editMakePublicCheckbox);
             editAttachmentButton = CreateAttachButton("AddEditAttachmentCommand");
             editMakePublicRow.Children.Add(editAttachmentButton, 2, 0);
-            commentsEditorPopup.Children.Add(editMakePublicRow);
             EditTicketFilesListView = CreateAttachmentList("ObEditTicketFilesList", "ListEditHeight");
-            commentsEditorPopup.Children.Add(EditTicketFilesListView);
-
-            var popupButtonsGrid = new Grid { Margin = new Thickness(0, 10, 0, 0), ColumnSpacing = 10 };
-            popupButtonsGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
-            popupButtonsGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
-            var popupCloseButton = new Button
-            {
-                BackgroundColor = Color.White,
-                BorderColor = themeColor,
-                BorderWidth = 3,
-                CornerRadius = 5,
-                Text = Translate("admin.ticketapp.cancel"),
-                TextColor = themeColor
-            };
-            popupCloseButton.Clicked += editCommentPopupClose_Button_Clicked;
-            popupButtonsGrid.Children.Add(popupCloseButton, 0, 0);
-            var popupSaveButton = new Button
-            {
-                BackgroundColor = themeColor,
-                BorderColor = themeColor,
-                BorderWidth = 3,
-                CornerRadius = 5,
-                Text = Translate("admin.ticketapp.waitforcustomersaveoptions"),
-                TextColor = Color.White
-            };
-            popupSaveButton.Clicked += editcommentpopup_Button_Clicked;
-            popupButtonsGrid.Children.Add(popupSaveButton, 1, 0);
-            commentsEditorPopup.Children.Add(popupButtonsGrid);
-
-            popupLayout.Children.Add(new Frame
-            {
-                Padding = new Thickness(10),
-                BackgroundColor = Color.White,
-                CornerRadius = 8,
-                HasShadow = false,
-                VerticalOptions = LayoutOptions.CenterAndExpand,
-                Content = commentsEditorPopup
-            });
+            var popupLayout = CreateEditPopup(themeColor, "EditCommentPopUpVisible", Translate("admin.ticketapp.ticketcomment"),
+                editCommentPopupClose_Button_Clicked, editcommentpopup_Button_Clicked, out commentsEditorPopup,
+                commentsEditorPopupInput, editMakePublicRow, EditTicketFilesListView);
             tcMainGrid.Children.Add(popupLayout, 0, 0);
 
             Content = tcMainGrid;

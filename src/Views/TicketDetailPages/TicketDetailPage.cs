@@ -1,7 +1,7 @@
 using Refractored.XamForms.PullToRefresh;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
-using Xamarin.Forms.PancakeView;
+using static LanroTra.Views.TicketDetailPages.TicketPageLayout;
 
 namespace LanroTra.Views.TicketDetailPages {
     public partial class TicketDetailPage : ContentPage {
@@ -10,9 +10,6 @@ namespace LanroTra.Views.TicketDetailPages {
         /// the dimming overlay are registered by name, because they are looked up with FindByName.
         /// </summary>
         private void InitializeComponent() {
-            string Translate(string key) =>
-                (string)((global::Xamarin.Forms.Xaml.IMarkupExtension)new global::LanroTra.Localization.Localization { Localizationkey = key }).ProvideValue(null);
-
             Label CreateValueLabel(string classId) {
                 var valueLabel = new Label {
                     ClassId = classId,
@@ -69,198 +66,16 @@ namespace LanroTra.Views.TicketDetailPages {
             Color themeColor = (Color)Application.Current.Resources["ThemeColor"];
 
             NameScope.SetNameScope(this, new NameScope());
-            SetValue(Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page.UseSafeAreaProperty, false);
-            BackgroundColor = themeColor;
-            NavigationPage.SetHasBackButton(this, false);
-            NavigationPage.SetHasNavigationBar(this, false);
-
-            var rootGrid = new Grid {
-                BackgroundColor = themeColor,
-                HorizontalOptions = LayoutOptions.Fill,
-                RowSpacing = 0,
-                VerticalOptions = LayoutOptions.Fill
-            };
-
-            Thickness contentPadding = default(Thickness);
-            if (Device.RuntimePlatform == Device.Android) {
-                contentPadding = new Thickness(0, 20, 0, 0);
-            } else if (Device.RuntimePlatform == Device.iOS) {
-                contentPadding = new Thickness(0, 15, 0, 0);
-            }
-
-            var contentGrid = new Grid {
-                BackgroundColor = themeColor,
-                ColumnSpacing = 0,
-                HorizontalOptions = LayoutOptions.Fill,
-                RowSpacing = 0,
-                VerticalOptions = LayoutOptions.Fill,
-                Padding = contentPadding
-            };
-            contentGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(60) });
-            contentGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(60) });
+            var parts = TicketPageLayout.Build(this, themeColor, TicketPageLayout.Tab.Info, backbutton_Clicked,
+                infotabbutton_Clicked, worklogtabbutton_Clicked, commenttabbutton_Clicked, dependencytabbutton_Clicked);
+            Grid rootGrid = parts.Root;
+            Grid contentGrid = parts.Content;
             contentGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Star });
             contentGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
-
-            // Header: back button and title
-            var headerGrid = new Grid {
-                BackgroundColor = themeColor,
-                RowSpacing = 0
-            };
-            headerGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Star });
-            headerGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(60) });
-            headerGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
-
-            var backButtonLayout = new StackLayout {
-                BackgroundColor = themeColor,
-                HorizontalOptions = LayoutOptions.Center,
-                VerticalOptions = LayoutOptions.Center
-            };
-            var backButton = new ImageButton {
-                Margin = new Thickness(5),
-                Padding = new Thickness(13),
-                BackgroundColor = Color.Transparent,
-                HeightRequest = 50,
-                HorizontalOptions = LayoutOptions.Center,
-                Source = ImageSource.FromFile("backbuttonicon"),
-                VerticalOptions = LayoutOptions.Center,
-                WidthRequest = 50
-            };
-            backButton.Clicked += backbutton_Clicked;
-            backButtonLayout.Children.Add(backButton);
-            headerGrid.Children.Add(backButtonLayout, 0, 0);
-
-            var titleLayout = new StackLayout {
-                HorizontalOptions = LayoutOptions.Fill,
-                Orientation = StackOrientation.Horizontal,
-                VerticalOptions = LayoutOptions.Center
-            };
-            TitleLabel = new Label {
-                FontAttributes = FontAttributes.Bold,
-                FontSize = 18,
-                HorizontalOptions = LayoutOptions.Fill,
-                HorizontalTextAlignment = TextAlignment.Start,
-                LineBreakMode = LineBreakMode.TailTruncation,
-                MaxLines = 1,
-                Text = "Title",
-                TextColor = Color.White,
-                VerticalOptions = LayoutOptions.Center
-            };
-            titleLayout.Children.Add(TitleLabel);
-            headerGrid.Children.Add(titleLayout, 1, 0);
-
-            contentGrid.Children.Add(headerGrid, 0, 0);
-
-            // Tabs
-            var tabButtonsLayout = new StackLayout {
-                BackgroundColor = Color.White,
-                HorizontalOptions = LayoutOptions.Fill,
-                Orientation = StackOrientation.Horizontal,
-                Spacing = 0
-            };
-
-            var infoTab = new PancakeView {
-                Margin = new Thickness(6, 6, 3, 6),
-                Padding = new Thickness(5),
-                BackgroundColor = themeColor,
-                BorderColor = themeColor,
-                BorderThickness = 3f,
-                CornerRadius = new CornerRadius(8),
-                HeightRequest = 50,
-                HorizontalOptions = LayoutOptions.FillAndExpand,
-                MinimumHeightRequest = 50
-            };
-            var infoTabTap = new TapGestureRecognizer { NumberOfTapsRequired = 1 };
-            infoTabTap.Tapped += infotabbutton_Clicked;
-            infoTab.GestureRecognizers.Add(infoTabTap);
-            infotabbutton = new Image {
-                Margin = new Thickness(0),
-                BackgroundColor = themeColor,
-                HorizontalOptions = LayoutOptions.Center,
-                MinimumWidthRequest = 40,
-                Source = ImageSource.FromFile("infotabicon_white"),
-                VerticalOptions = LayoutOptions.Center,
-                WidthRequest = 40
-            };
-            infoTab.Content = infotabbutton;
-            tabButtonsLayout.Children.Add(infoTab);
-
-            worklogbtn = new PancakeView {
-                Margin = new Thickness(3, 6, 3, 6),
-                Padding = new Thickness(5),
-                BackgroundColor = Color.White,
-                BorderColor = themeColor,
-                BorderThickness = 3f,
-                CornerRadius = new CornerRadius(8),
-                HeightRequest = 50,
-                HorizontalOptions = LayoutOptions.FillAndExpand,
-                MinimumHeightRequest = 50
-            };
-            var worklogTabTap = new TapGestureRecognizer { NumberOfTapsRequired = 1 };
-            worklogTabTap.Tapped += worklogtabbutton_Clicked;
-            worklogbtn.GestureRecognizers.Add(worklogTabTap);
-            worklogtabbutton = new Image {
-                Margin = new Thickness(0),
-                BackgroundColor = Color.White,
-                HorizontalOptions = LayoutOptions.Center,
-                MinimumWidthRequest = 40,
-                Source = ImageSource.FromFile("worklogicon"),
-                VerticalOptions = LayoutOptions.Center,
-                WidthRequest = 40
-            };
-            worklogbtn.Content = worklogtabbutton;
-            tabButtonsLayout.Children.Add(worklogbtn);
-
-            var commentTab = new PancakeView {
-                Margin = new Thickness(3, 6, 3, 6),
-                Padding = new Thickness(5),
-                BackgroundColor = Color.White,
-                BorderColor = themeColor,
-                BorderThickness = 3f,
-                CornerRadius = new CornerRadius(8),
-                HeightRequest = 50,
-                HorizontalOptions = LayoutOptions.FillAndExpand,
-                MinimumHeightRequest = 50
-            };
-            var commentTabTap = new TapGestureRecognizer { NumberOfTapsRequired = 1 };
-            commentTabTap.Tapped += commenttabbutton_Clicked;
-            commentTab.GestureRecognizers.Add(commentTabTap);
-            commentTab.Content = new Image {
-                Margin = new Thickness(0),
-                BackgroundColor = Color.White,
-                HorizontalOptions = LayoutOptions.Center,
-                MinimumWidthRequest = 40,
-                Source = ImageSource.FromFile("commenttabicon"),
-                VerticalOptions = LayoutOptions.Center,
-                WidthRequest = 40
-            };
-            tabButtonsLayout.Children.Add(commentTab);
-
-            var dependencyTab = new PancakeView {
-                Margin = new Thickness(3, 6, 6, 6),
-                Padding = new Thickness(5),
-                BackgroundColor = Color.White,
-                BorderColor = themeColor,
-                BorderThickness = 3f,
-                CornerRadius = new CornerRadius(8),
-                HeightRequest = 50,
-                HorizontalOptions = LayoutOptions.FillAndExpand,
-                MinimumHeightRequest = 50
-            };
-            var dependencyTabTap = new TapGestureRecognizer { NumberOfTapsRequired = 1 };
-            dependencyTabTap.Tapped += dependencytabbutton_Clicked;
-            dependencyTab.GestureRecognizers.Add(dependencyTabTap);
-            dependencyTab.Content = new Image {
-                Margin = new Thickness(0),
-                BackgroundColor = Color.White,
-                HorizontalOptions = LayoutOptions.Center,
-                MinimumWidthRequest = 40,
-                Source = ImageSource.FromFile("dependencytabicon"),
-                VerticalOptions = LayoutOptions.Center,
-                WidthRequest = 40
-            };
-            tabButtonsLayout.Children.Add(dependencyTab);
-
-            contentGrid.Children.Add(tabButtonsLayout, 0, 1);
+            TitleLabel = parts.Title;
+            infotabbutton = parts.InfoImage;
+            worklogbtn = parts.WorkLogTab;
+            worklogtabbutton = parts.WorkLogImage;
 
             // Ticket details
             TicketListDetailView = new PullToRefreshLayout {
@@ -378,8 +193,6 @@ namespace LanroTra.Views.TicketDetailPages {
             waitingForCustomerBUTTON.Clicked += WaitingForCustomer_Button_Clicked;
             statusButtonsLayout.Children.Add(waitingForCustomerBUTTON);
             contentGrid.Children.Add(statusButtonsLayout, 0, 3);
-
-            rootGrid.Children.Add(contentGrid);
 
             // Dimming overlay
             iosdrawereffect = new StackLayout {
