@@ -48,25 +48,6 @@ namespace LanroTra.Views.TicketDetailPages
         {
             Color themeColor = GetThemeColor();
 
-            CustomEditor CreateEditor(double height, string path)
-            {
-                var editor = new CustomEditor
-                {
-                    BackgroundColor = Color.White,
-                    FontSize = 14,
-                    HeightRequest = height,
-                    Placeholder = Translate("admin.ticketapp.ticketcomment"),
-                    PlaceholderColor = Color.LightGray,
-                    TextColor = Color.Black
-                };
-                editor.SetValue(CustomEditor.BorderColorProperty, themeColor);
-                editor.SetValue(CustomEditor.BorderWidthProperty, 1d);
-                editor.SetValue(CustomEditor.CornerRadiusProperty, 5d);
-                editor.SetValue(CustomEditor.IsCurvedCornersEnabledProperty, true);
-                editor.SetBinding(Editor.TextProperty, path, BindingMode.TwoWay);
-                return editor;
-            }
-
             // Check box and label of the make-public flag; tapping the label toggles the flag too.
             Grid CreateMakePublicRow(string path, System.EventHandler labelTapped, out XLabs.Forms.Controls.CheckBox checkbox)
             {
@@ -156,7 +137,7 @@ namespace LanroTra.Views.TicketDetailPages
             addLayout.SetBinding(VisualElement.IsVisibleProperty, "addCommentStackLayOut");
             addLayout.Children.Add(CreateSectionHeader(themeColor, Translate("admin.ticketapp.ticketcomment"), "collapseicon", Collapse_Button_Clicked, out collapseCommentButton));
 
-            commentsEditor = CreateEditor(80, "Comment");
+            commentsEditor = CreateEditor("admin.ticketapp.ticketcomment", 80, "Comment", themeColor, 1d);
             commentsEditor.TextChanged += credential_TextChange;
             commentsEditor.Focused += addcomment_focused;
             commentsEditor.Unfocused += addcomment_unfocused;
@@ -265,7 +246,7 @@ namespace LanroTra.Views.TicketDetailPages
             contentGrid.Children.Add(commentparentbgheight, 0, 2);
 
             // Edit popup over the whole page
-            commentsEditorPopupInput = CreateEditor(100, "EditComment");
+            commentsEditorPopupInput = CreateEditor("admin.ticketapp.ticketcomment", 100, "EditComment", themeColor, 1d);
             var editMakePublicRow = CreateMakePublicRow("EditMakePublic", EditMakepubliccheckbox_label_tap, out editMakePublicCheckbox);
             editAttachmentButton = CreateAttachButton("AddEditAttachmentCommand");
             editMakePublicRow.Children.Add(editAttachmentButton, 2, 0);

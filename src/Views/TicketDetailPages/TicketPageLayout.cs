@@ -1,4 +1,5 @@
 using System;
+using LanroTra.CustomStyles;
 using Xamarin.Forms;
 using Xamarin.Forms.PancakeView;
 using Xamarin.Forms.Xaml;
@@ -163,6 +164,28 @@ namespace LanroTra.Views.TicketDetailPages
 
         internal static string Translate(string key) =>
             (string)((IMarkupExtension)new LanroTra.Localization.Localization { Localizationkey = key }).ProvideValue(null);
+
+        /// <summary>
+        /// A rounded form editor whose text is bound two-way to path on the view model.
+        /// </summary>
+        internal static CustomEditor CreateEditor(string placeholderKey, double height, string path, Color borderColor, double borderWidth)
+        {
+            var editor = new CustomEditor
+            {
+                BackgroundColor = Color.White,
+                FontSize = 14,
+                HeightRequest = height,
+                Placeholder = Translate(placeholderKey),
+                PlaceholderColor = Color.LightGray,
+                TextColor = Color.Black
+            };
+            editor.SetValue(CustomEditor.BorderColorProperty, borderColor);
+            editor.SetValue(CustomEditor.BorderWidthProperty, borderWidth);
+            editor.SetValue(CustomEditor.CornerRadiusProperty, 5d);
+            editor.SetValue(CustomEditor.IsCurvedCornersEnabledProperty, true);
+            editor.SetBinding(Editor.TextProperty, path, BindingMode.TwoWay);
+            return editor;
+        }
 
         /// <summary>
         /// The line in the theme colour under a field or a section.

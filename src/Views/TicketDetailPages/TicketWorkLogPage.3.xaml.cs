@@ -32,25 +32,6 @@ namespace LanroTra.Views.TicketDetailPages
         {
             Color themeColor = GetThemeColor();
 
-            CustomEditor CreateEditor(string placeholderKey, double height, string path)
-            {
-                var editor = new CustomEditor
-                {
-                    BackgroundColor = Color.White,
-                    FontSize = 14,
-                    HeightRequest = height,
-                    Placeholder = Translate(placeholderKey),
-                    PlaceholderColor = Color.LightGray,
-                    TextColor = Color.Black
-                };
-                editor.SetValue(CustomEditor.BorderColorProperty, Color.Transparent);
-                editor.SetValue(CustomEditor.BorderWidthProperty, 0);
-                editor.SetValue(CustomEditor.CornerRadiusProperty, 5d);
-                editor.SetValue(CustomEditor.IsCurvedCornersEnabledProperty, true);
-                editor.SetBinding(Editor.TextProperty, path, BindingMode.TwoWay);
-                return editor;
-            }
-
             DatePickerCtrl CreateDatePicker()
             {
                 var picker = new DatePickerCtrl
@@ -130,13 +111,13 @@ namespace LanroTra.Views.TicketDetailPages
             worklogDateInput.SetBinding(DatePicker.DateProperty, "WorklogDateInput", BindingMode.TwoWay);
             addLayout.Children.Add(CreateFieldGrid("dateicon", worklogDateInput, CreateBottomLine(themeColor)));
 
-            worklogTimeInput = CreateEditor("admin.ticketapp.worklog.inputtime.placeholder", 40, "WorklogTimeInput");
+            worklogTimeInput = CreateEditor("admin.ticketapp.worklog.inputtime.placeholder", 40, "WorklogTimeInput", Color.Transparent, 0);
             worklogTimeInput.TextChanged += WorklogTimeInput_TextChanged;
             worklogbottomline = CreateBottomLine(themeColor);
             worklogvalidationlabel = CreateValidationLabel();
             addLayout.Children.Add(CreateFieldGrid("timeicon", worklogTimeInput, worklogbottomline, worklogvalidationlabel));
 
-            worklogDescInput = CreateEditor("admin.ticketapp.worklog.description.placeholder", 70, "Description");
+            worklogDescInput = CreateEditor("admin.ticketapp.worklog.description.placeholder", 70, "Description", Color.Transparent, 0);
             worklogDescInput.TextChanged += credential_TextChange;
             addLayout.Children.Add(CreateFieldGrid("pencilicon", worklogDescInput, CreateBottomLine(themeColor)));
 
@@ -188,10 +169,10 @@ namespace LanroTra.Views.TicketDetailPages
             // Edit popup over the whole page
             worklogDatePopupInput = CreateDatePicker();
             worklogDatePopupInput.Unfocused += editWorklog_Unfocused;
-            worklogTimePopupInput = CreateEditor("admin.ticketapp.worklog.inputtime.placeholder", 40, "EditWorklogTimeInput");
+            worklogTimePopupInput = CreateEditor("admin.ticketapp.worklog.inputtime.placeholder", 40, "EditWorklogTimeInput", Color.Transparent, 0);
             worklogTimePopupInput.TextChanged += worklogTimePopupInput_TextChanged;
             worklogpopupvalidationlabel = CreateValidationLabel();
-            worklogDescPopupInput = CreateEditor("admin.ticketapp.worklog.description.placeholder", 70, "EditDescription");
+            worklogDescPopupInput = CreateEditor("admin.ticketapp.worklog.description.placeholder", 70, "EditDescription", Color.Transparent, 0);
             var popupLayout = CreateEditPopup(themeColor, "EditWorkLogsPopUpVisible", Translate("admin.ticketapp.worklog"),
                 editWorkLogPopupClose_Button_Clicked, editWorklogPopup_Button_Clicked, out _,
                 CreateFieldGrid("dateicon", worklogDatePopupInput, CreateBottomLine(themeColor)),
