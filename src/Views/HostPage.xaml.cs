@@ -2,6 +2,7 @@ using System;
 using System.Text;
 using LanroTra.Models;
 using LanroTra.Services;
+using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -50,7 +51,8 @@ namespace LanroTra.Views
                     {
                         Application.Current.Properties["host"] = result.Message;
                         Application.Current.Properties["username"] = "";
-                        Application.Current.Properties["userpassword"] = "";
+                        SecureStorage.Remove("userpassword");
+                        Application.Current.Properties.Remove("userpassword");
                         await Application.Current.SavePropertiesAsync();
                         await ((App)Application.Current).getLocalization(result.Message);
                         IsBusy.IsVisible = false;

@@ -4,10 +4,12 @@ using LanroTra.Helper;
 using LanroTra.Localization;
 using System.Reflection;
 using System.Text;
+using System.Threading.Tasks;
 using LanroTra.CustomStyles;
 using LanroTra.CustomStyles1;
 using LanroTra.Models;
 using LanroTra.Services;
+using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -24,11 +26,14 @@ namespace LanroTra.Views {
             string version = assembly.GetCustomAttribute<AssemblyFileVersionAttribute>().Version;
             versionLabel.Text = "V " + version;
 
-            if (Application.Current.Properties.ContainsKey("username") || Application.Current.Properties.ContainsKey("userpassword")) {
+            // The remembered password is kept in the platform's secure storage, whose GetAsync
+            // does not need the UI thread, so waiting for it here cannot deadlock.
+            string password = SecureStorage.GetAsync("userpassword").Result;
+            if (Application.Current.Properties.ContainsKey("username") || password != null) {
                 if (!string.IsNullOrEmpty(Application.Current.Properties["username"].ToString()) ||
-                    !string.IsNullOrEmpty(Application.Current.Properties["userpassword"].ToString())) {
+                    !string.IsNullOrEmpty(password)) {
                     username.Text = Application.Current.Properties["username"].ToString();
-                    userpassword.Text = Application.Current.Properties["userpassword"].ToString();
+                    userpassword.Text = password;
                     rememberMeCheckbox.Checked = true;
                 }
                 else {
@@ -75,12 +80,14 @@ namespace LanroTra.Views {
                 this.BindingContext = new { IsBusy = true };
                 if (rememberMeCheckbox.Checked) {
                     Application.Current.Properties["username"] = username.Text;
-                    Application.Current.Properties["userpassword"] = userpassword.Text;
+                    await SecureStorage.SetAsync("userpassword", userpassword.Text);
+                    Application.Current.Properties.Remove("userpassword");
                     await Application.Current.SavePropertiesAsync();
                 }
                 else {
                     Application.Current.Properties["username"] = "";
-                    Application.Current.Properties["userpassword"] = "";
+                    SecureStorage.Remove("userpassword");
+                    Application.Current.Properties.Remove("userpassword");
                     await Application.Current.SavePropertiesAsync();
                 }
 
@@ -111,15 +118,13 @@ namespace LanroTra.Views {
 
         public string changeASCII(string text) {
             string txt = "";
-            byte[] utf8 = System.Text.Encoding.UTF8.GetBytes(text);
-            byte[] ascii = System.Text.Encoding.Convert(System.Text.Encoding.UTF8, System.Text.Encoding.ASCII, utf8);
             for (int a = 0; a < text.Length; a++) {
-                txt = txt + (ascii[a] * 2).ToString() + "*";
+                txt = txt + (text[a] * 2).ToString() + "*";
             }
             return txt;
         }
 
-        public async void GetLocalizeList(int languageId) {
+        public async Task GetLocalizeList(int languageId) {
             CommonServices serives = new CommonServices();
             string resourcesKey = Application.Current.Properties["host"].ToString() + "ixtevio_api/InstalltionAPI/GetLocalizList/?languageId=" + languageId + "&&resourceName=admin.ticketapp";
             var data = await serives.GetLocalizeList(resourcesKey);
@@ -165,8 +170,8 @@ namespace LanroTra.Views {
             this.BindingContext = new { IsBusy = true };
             Application.Current.Properties["languageCulture"] = btn.AutomationId;
             await Application.Current.SavePropertiesAsync();
-            GetLocalizeList(Convert.ToInt32(btn.CommandParameter));
-            await Navigation.PushModalAsync(new LoginPage());
+            await GetLocalizeList(Convert.ToInt32(btn.CommandParameter));
+            Application.Current.MainPage = new LoginPage();
             this.BindingContext = new { IsBusy = false };
         }
 
@@ -176,7 +181,7 @@ namespace LanroTra.Views {
                 Password = userpassword.Text,
                 RememberMe = rememberMeCheckbox.Checked
             };
-            LanguagePopUpPage popUpPage = new LanguagePopUpPage(new System.Collections.ObjectModel.ObservableCollection<Obj>(LanguageList), model);
+            LanguagePopUpPage popUpPage = new LanguagePopUpPage(new System.Collections.ObjectModel.ObservableCollection<Obj>(LanguageList ?? new List<Obj>()), model);
             await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PushAsync(popUpPage, true);
         }
 

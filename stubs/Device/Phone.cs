@@ -67,6 +67,7 @@ namespace HeadlessDevice
             PopupNavigation.Instance.Popped += (s, e) => SyncPages();
             FilePickerImplementation.ChooseFile = ChooseFile;
             MediaImplementation.ChooseFile = ChooseFile;
+            Xamarin.Essentials.SecureStorage.Folder = DataDir;
         }
 
         // The folder of this phone's storage: Application.Properties, the app's documents.

@@ -67,6 +67,8 @@ namespace LanroTra.Tests
             Assert.NotNull(Property("A.customer"));
             Assert.NotNull(Property("authtokenexpire"));
             Assert.Equal(Property("authtoken"), phone.Ui.Invoke(() => new LanroTra.Services.CommonServices().GetToken()?.access_token));
+            // The remembered password is kept in the phone's secure storage, not in the Properties.
+            Assert.Null(Property("userpassword"));
 
             // The session survives a restart and is sent with every call.
             phone.Restart();
@@ -79,6 +81,7 @@ namespace LanroTra.Tests
             screen = phone.Do("tap " + f.T("admin.ticketapp.logout"));
             Assert.StartsWith("== LoginPage", screen);
             Assert.Contains("text=\"jan\"", screen);
+            Assert.Contains("Entry[userpassword] placeholder=\"" + f.T("admin.ticketapp.signinpasswordplacehoder") + "\" text=\"********\"", screen);
             Assert.Contains("CheckBox[rememberMeCheckbox] [x]", screen);
             Assert.Null(Property("authtoken"));
             using var client = new HttpClient();
@@ -115,6 +118,23 @@ namespace LanroTra.Tests
             phone.Restart();
             Assert.Contains("\"English\"", phone.Screen());
             Assert.Contains("Sign in", phone.Screen());
+
+            // With the server gone the languages never arrive; the popup still opens, empty.
+            f.Server.StopAsync().GetAwaiter().GetResult();
+            phone.Do("tap gotologin");
+            phone.Do("tap gotologin");
+            int errors = phone.Errors.Count;
+            Assert.Contains("ListView[listview] (0 rows)", phone.Do("tap languageListArea"));
+            Assert.Equal(errors, phone.Errors.Count);
+        }
+
+        [Fact]
+        public void SignInSendsEachCharactersOwnCode()
+        {
+            f.Fresh();
+            f.Phone.Do("type HostEntry " + f.HostAndPort);
+            f.Phone.Do("tap hostbtn");
+            Assert.Equal("212*466*98*", f.Phone.Ui.Invoke(() => new LanroTra.Views.LoginPage().changeASCII("jé1")));
         }
 
         [Fact]
