@@ -167,13 +167,16 @@ namespace LanroTra.Views
                                     BindingContext = new { IsBusy = true };
                                     var httpClients = new RestClient<TicketDetailModel>();
                                     // The detail request uses the ticket Id captured for this
-                                    // card. The result is passed on without checking Success, so
-                                    // results.Data must be usable whenever navigation happens.
+                                    // card. Only a successful result opens the detail page; a
+                                    // failed one shows its description.
                                     var results = await httpClients.Get(Application.Current.Properties["host"].ToString() + "ixteVio_api/Ticket/EditTicket/?Id=" + TicketSingleModel.Id.ToString());
 
                                     // The detail page title is the localized title text, then " |
                                     // ", then the ticket's UniqueNumber.
-                                    await Navigation.PushAsync(new TicketDetailPage(results.Data) { Title = Localization.Localization.GetString("admin.ticketapp.ticketdetailtittle") + " | " + results.Data.UniqueNumber }, true);
+                                    if (results.Success)
+                                        await Navigation.PushAsync(new TicketDetailPage(results.Data) { Title = Localization.Localization.GetString("admin.ticketapp.ticketdetailtittle") + " | " + results.Data.UniqueNumber }, true);
+                                    else
+                                        DependencyService.Get<IMessage>().ShortAlert(results.Description);
                                     BindingContext = new { IsBusy = false };
                                 };
 
@@ -284,10 +287,10 @@ namespace LanroTra.Views
                                 {
                                     // A scheduled ticket must have both DateStart and DateStop,
                                     // because .Value throws on null. The stop date is appended
-                                    // only when the ticket ends after it starts. For example,
-                                    // start 09:00 and end 17:00 on the next day gives "09:00 -
-                                    // 17:00 (stop date)".
-                                    if (DateTime.Compare(TicketSingleModel.DateStop.Value, TicketSingleModel.DateStart.Value) > 0)
+                                    // only when the ticket ends on a later day than it starts. For
+                                    // example, start 09:00 and end 17:00 on the next day gives
+                                    // "09:00 - 17:00 (stop date)".
+                                    if (DateTime.Compare(TicketSingleModel.DateStop.Value.Date, TicketSingleModel.DateStart.Value.Date) > 0)
                                     {
                                         timeLabel.Text = TicketSingleModel.StartTime + " - " + TicketSingleModel.EndTime + " (" + TicketSingleModel.DateStopString + ")";
                                     }
@@ -478,15 +481,16 @@ namespace LanroTra.Views
                 }
                 
                 // These lines run on both the success and the failure path. An exception anywhere
-                // above skips them, which leaves the busy overlay visible and the refresh spinner
-                // running.
+                // above skips them; the catch below then hides the overlay and stops the spinner.
                 IsBusy.IsVisible = false;
                 TicketHomePageView.IsRefreshing = false;
                 
             }
             catch (Exception)
             {
-
+                IsBusy.IsVisible = false;
+                TicketHomePageView.IsRefreshing = false;
+                DependencyService.Get<IMessage>().ShortAlert(Localization.Localization.GetString("admin.ticketapp.server.error"));
             }
         }
 

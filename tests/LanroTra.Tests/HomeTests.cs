@@ -60,6 +60,13 @@ namespace LanroTra.Tests
             Assert.Matches("\"\\d\\d:\\d\\d - \\d\\d:\\d\\d", screen);
             Assert.DoesNotContain("TK1006", screen);
             Assert.DoesNotContain(f.T("admin.ticketapp.listloadmore"), screen);
+
+            // A ticket whose details can't be had stays on the list and the failure is shown.
+            f.Server.StopAsync().GetAwaiter().GetResult();
+            int errors = f.Phone.Errors.Count;
+            Assert.NotNull(f.Toast("tap TK1001"));
+            Assert.Equal(errors, f.Phone.Errors.Count);
+            Assert.StartsWith("== HomePage", f.Phone.Screen());
         }
 
         [Fact]
