@@ -43,6 +43,8 @@ namespace LanroTra.Views
         #region event
         private async void ctcompany_TextChanged(object sender, TextChangedEventArgs e)
         {
+            // Typed text is no longer the chosen company, so its id is dropped until one is chosen again.
+            ctcompany.ReturnCommandParameter = null;
             // A search starts only once more than two characters are typed, so "ab" does nothing
             // and "abc" queries.
             if(!string.IsNullOrEmpty(((CustomStyles.CustomEntry)sender).Text) && ((CustomStyles.CustomEntry)sender).Text.Length > 2)
@@ -50,7 +52,7 @@ namespace LanroTra.Views
                 string domain = Application.Current.Properties["host"].ToString() + "iVision_api/api/Company/GetAllCompanies";
                 // The same upper-cased term is matched against ID, NAME and COMPANY in one
                 // request.
-                string selected = ((CustomStyles.CustomEntry)sender).Text.ToUpper();
+                string selected = Uri.EscapeDataString(((CustomStyles.CustomEntry)sender).Text.ToUpper());
                 string regex = $"?regex[ID]={selected}&regex[NAME]={selected}&regex[COMPANY]={selected}";
 
                 var companyApi = new Services.RestClient<CompanyList>();

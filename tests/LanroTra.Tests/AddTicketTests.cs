@@ -90,6 +90,11 @@ namespace LanroTra.Tests
             Assert.Equal(T("admin.ticketapp.required.subject"), f.Toast("tap AddTicketBTN"));
             Assert.StartsWith("== AddTicketPage", phone.Screen());
 
+            // Another name typed over the chosen company is not that company.
+            phone.Do("type ctsubject Deur klemt");
+            phone.Do("type ctcompany Van Leeuwen");
+            Assert.Equal(T("admin.ticketapp.required.internalcompanyid"), f.Toast("tap AddTicketBTN"));
+
             phone.Do("back");
             Assert.Equal(tickets, Regex.Matches(phone.Do("tap emergencyservice"), "\"TK\\d+\"").Count);
         }
