@@ -194,7 +194,9 @@ namespace LanroTra.Tests
             string screen = phone.Screen();
             Assert.StartsWith("== HomePage", screen);
             Assert.Contains("\"TK1006\"", screen);
-            Assert.Contains("\"14:30 - 15:30 (" + Day(2) + ")\"", screen);
+            // It sits in its new day's group (no other day's header before it) and, ending that day, shows no stop date.
+            Assert.Matches(Day(2) + "\"\n(    \"(?!\\w+ \\d\\d-\\d\\d-\\d{4}\").*\n)*    \"TK1006\"", screen);
+            Assert.Contains("\"14:30 - 15:30\"", screen);
         }
 
         [Fact]
