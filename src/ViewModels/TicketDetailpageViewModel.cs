@@ -106,8 +106,7 @@ namespace LanroTra.ViewModels
             this.attachedFiles = new List<Attachments>();
             this.Attachments = new List<Attachments>();
             // The constructor cannot await, so the first fetch runs without being awaited.
-            // ObTicketFilesList stays null until it completes, and any exception from it is never
-            // observed here.
+            // ObTicketFilesList stays null until it completes; a failed fetch shows its reason as a toast.
             GetAllAttachments(TicketId).ConfigureAwait(true);
         }
 
@@ -121,9 +120,9 @@ namespace LanroTra.ViewModels
             {
                 if(action == "Document")
                         {
-                        // If the picker is cancelled, filedata is null and the next line throws.
-                        // The catch at the end swallows that, so nothing gets queued.
+                        // If the picker is cancelled, filedata is null and nothing gets queued.
                         var filedata = await CrossFilePicker.Current.PickFile();
+                        if (filedata == null) return;
                         // GetStream is called once for each list, so the upload list and the
                         // display list each hold their own stream rather than sharing one.
                         this.attachedFiles.Add(
@@ -165,6 +164,7 @@ namespace LanroTra.ViewModels
                     if (cameraStatus == PermissionStatus.Granted)
                     {
                         MediaFile files = await CrossMedia.Current.PickPhotoAsync();
+                        if (files == null) return;
                         // Gallery picks get a random GUID name ending in .jpg, whatever the real
                         // file type is. This keeps upload names unique.
                         string name = Guid.NewGuid().ToString() + ".jpg";
@@ -188,10 +188,8 @@ namespace LanroTra.ViewModels
                     }
                     else
                     {
-                        // OpenAppSettings runs whichever button the user taps, because the alert's
-                        // answer is not checked.
-                        await Application.Current.MainPage.DisplayAlert("Permissions Denied", "Unable To Open Photo & Video Library. open app setting?", "Open", "Cancel");
-                        CrossPermissions.Current.OpenAppSettings();
+                        if (await Application.Current.MainPage.DisplayAlert("Permissions Denied", "Unable To Open Photo & Video Library. open app setting?", "Open", "Cancel"))
+                            CrossPermissions.Current.OpenAppSettings();
                     }
                 }
                 else if (action == "Camera")
@@ -228,6 +226,7 @@ namespace LanroTra.ViewModels
                             Directory = "Sample",
                             Name = name
                         });
+                        if (file == null) return;
                         this.attachedFiles.Add(
                             new Attachments
                             {
@@ -250,14 +249,14 @@ namespace LanroTra.ViewModels
                     }
                     else
                     {
-                        await Application.Current.MainPage.DisplayAlert("Permissions Denied", "Unable to take photos. open app setting?", "Open", "Cancel");
-                        CrossPermissions.Current.OpenAppSettings();
+                        if (await Application.Current.MainPage.DisplayAlert("Permissions Denied", "Unable to take photos. open app setting?", "Open", "Cancel"))
+                            CrossPermissions.Current.OpenAppSettings();
                     }
                 }
             }
             catch (Exception ex)
             {
-
+                DependencyService.Get<IMessage>().LongAlert(ex.Message);
             }
 
         });
@@ -268,6 +267,11 @@ namespace LanroTra.ViewModels
             // The host is read from the application properties, so it must be set before this view
             // model is built, or the lookup throws KeyNotFoundException.
             var fetchTicketAttachmentFileList = await restclient.Get($"{App.Current.Properties["host"].ToString()}/iVision_api/Ticket/AttachmentList?entityId={entityId}&showIgnoreAttachment={showIgnoreAttachment}");
+            if (fetchTicketAttachmentFileList.Data == null)
+            {
+                DependencyService.Get<IMessage>().LongAlert(fetchTicketAttachmentFileList.Description);
+                return;
+            }
             Attachments = fetchTicketAttachmentFileList.Data.Data;
             // Each row gets a fixed 50 units of height, so the list is sized to its content. For
             // example, 4 attachments give a ListHeight of 200.
@@ -333,9 +337,9 @@ namespace LanroTra.ViewModels
 
         public async Task OpenImagePopup(Attachments a)
         {
-            // This check is case-sensitive and looks only at how the path ends, so a name like
-            // "x.PNG" gets no preview. Any path ending in "jpg", even without a dot, does.
-            if (a.AttachmentFileLink.EndsWith("png") || a.AttachmentFileLink.EndsWith("jpeg") || a.AttachmentFileLink.EndsWith("jpg"))
+            // This check ignores case and looks only at how the path ends, so "x.PNG" gets a
+            // preview too. Any path ending in "jpg", even without a dot, does.
+            if (a.AttachmentFileLink.EndsWith("png", StringComparison.OrdinalIgnoreCase) || a.AttachmentFileLink.EndsWith("jpeg", StringComparison.OrdinalIgnoreCase) || a.AttachmentFileLink.EndsWith("jpg", StringComparison.OrdinalIgnoreCase))
             {
                 ImageViewPopup imageView = new ImageViewPopup(a.AttachmentFileLink);
                 await PopupNavigation.Instance.PushAsync(imageView);
@@ -346,8 +350,6 @@ namespace LanroTra.ViewModels
         {
             try
             {
-                // If UploadAttachment throws, the catch skips the reset on line 313, so IsBusy
-                // stays true.
                 this.IsBusy = true;
                 CommonServices commonServices = new CommonServices();
                 var uploadResult = await commonServices.UploadAttachment(attachedFiles, TicketId, "Ticket");
@@ -357,11 +359,16 @@ namespace LanroTra.ViewModels
                     this.attachedFiles = new List<Attachments>();
                     await GetAllAttachments(TicketId, false);
                 }
+                else
+                {
+                    DependencyService.Get<IMessage>().LongAlert(uploadResult.Success ? uploadResult.Data.Message : uploadResult.Description);
+                }
                 this.IsBusy = false;
             }
             catch (Exception ex)
             {
-
+                this.IsBusy = false;
+                DependencyService.Get<IMessage>().LongAlert(ex.Message);
             }
            
         }

@@ -72,6 +72,11 @@ namespace LanroTra.Tests
             Assert.Contains("\"pulled.txt\"", screen);
             Assert.DoesNotContain("refreshing", screen);
             Assert.Contains("Label[Company] \"Bakkerij Van Dam\"", screen);
+
+            // With the server gone, a pull says why and stops the spinner.
+            await f.Server.StopAsync();
+            Assert.NotNull(f.Toast("pull TicketListDetailView"));
+            Assert.DoesNotContain("refreshing", phone.Screen());
             Assert.Equal(errors, phone.Errors.Count);
         }
 
@@ -90,7 +95,7 @@ namespace LanroTra.Tests
 
             phone.Do("tap Address");
             phone.Do("answer " + T("opengooglemap"));
-            Assert.Contains("open: geo:0,0?q=Hoofdstraat 12, 3011 AB Rotterdam", LogSince(mark));
+            Assert.Contains("open: geo:0,0?q=Hoofdstraat%2012%2C%203011%20AB%20Rotterdam", LogSince(mark));
 
             // Any other value (here a primary assignee row) offers copy only.
             phone.Do("tap PrimaryAssigneesListView[0]/Jan de Vries");

@@ -203,6 +203,11 @@ namespace LanroTra.Views.TicketDetailPages {
             // The host must end with a separator, because the API path is appended to it directly.
             ResultWrapper<TicketDetailModel> result = await restClient.Get(Application.Current.Properties["host"].ToString() + "ixteVio_api/Ticket/EditTicket/?Id=" + ticketId.ToString());
             TicketDetailModel ticket = result.Data;
+            if (ticket == null) {
+                DependencyService.Get<IMessage>().ShortAlert(result.Description);
+                TicketListDetailView.IsRefreshing = false;
+                return;
+            }
             if (ticket.Scheduled) {
                 postponedBUTTON.IsVisible = true;
                 waitingForCustomerBUTTON.IsVisible = false;
@@ -253,8 +258,8 @@ namespace LanroTra.Views.TicketDetailPages {
 
             StartDate.Text = ticket.StartDate + "  " + ticket.StartTime;
             EndDate.Text = ticket.EndDate + "  " + ticket.EndTime;
-            // Ends the pull-to-refresh spinner. This is reached only after every field above has
-            // been updated.
+            // Ends the pull-to-refresh spinner once every field above has been updated (a failed
+            // fetch ends it above).
             TicketListDetailView.IsRefreshing = false;
         }
 
@@ -337,14 +342,14 @@ namespace LanroTra.Views.TicketDetailPages {
                         if (action == Localization.GetString("admin.ticketapp.opengooglemap")) {
                             // The geo: URI with 0,0 and a q= parameter asks the map app to search
                             // for the address text rather than open a fixed coordinate.
-                            await Launcher.OpenAsync("geo:0,0?q=" + lable.Text);
+                            await Launcher.OpenAsync("geo:0,0?q=" + Uri.EscapeDataString(lable.Text));
                         }
                     } else if (Device.RuntimePlatform == "iOS") {
                         string action = await Application.Current.MainPage.DisplayActionSheet(Localization.GetString("admin.ticketapp.deliveryaddress"), Localization.GetString("admin.ticketapp.cancel"), null, Localization.GetString("admin.ticketapp.openmap"), Localization.GetString("admin.ticketapp.opengooglemap"));
                         if (action == Localization.GetString("admin.ticketapp.openmap")) {
-                            await Launcher.OpenAsync("http://maps.apple.com/?q=" + lable.Text);
+                            await Launcher.OpenAsync("http://maps.apple.com/?q=" + Uri.EscapeDataString(lable.Text));
                         } else if (action == Localization.GetString("admin.ticketapp.opengooglemap")) {
-                            await Launcher.OpenAsync("geo:0,0?q=" + lable.Text);
+                            await Launcher.OpenAsync("geo:0,0?q=" + Uri.EscapeDataString(lable.Text));
                         }
                     }
                 } else {
