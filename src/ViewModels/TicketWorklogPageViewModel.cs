@@ -300,9 +300,9 @@ namespace LanroTra.ViewModels
                 var restClient = new RestClient<BaseModel>();
                 // to change the date format as server understands
                 var date = worklogDateInput.Date.ToString("dd-MM-yyyy");
-                // Only the description is URL-escaped. The time input is sent as typed, so
-                // characters like '&' or spaces would corrupt the query.
-                var url = App.Current.Properties["host"].ToString() + "iVision_api/Ticket/WorkLogCreate/?EntityId=" + id.ToString() + "&Description=" + Uri.EscapeDataString(description ?? string.Empty) + "&Date=" + date + "&InputTime=" + worklogTimeInput;
+                // The description and the time input are URL-escaped, so characters like '&' or
+                // spaces cannot corrupt the query.
+                var url = App.Current.Properties["host"].ToString() + "iVision_api/Ticket/WorkLogCreate/?EntityId=" + id.ToString() + "&Description=" + Uri.EscapeDataString(description ?? string.Empty) + "&Date=" + date + "&InputTime=" + Uri.EscapeDataString(worklogTimeInput ?? string.Empty);
                 var response = await restClient.Get(url);
                 var data = response.Data;
 
@@ -331,7 +331,7 @@ namespace LanroTra.ViewModels
         public async void editTicketWorklog(int id,int EditWorkLogId, string editWorklogDateInput, string editWorklogTimeInput, string editDescription)
         {
             var restClient = new RestClient<BaseModel>();
-            var url = App.Current.Properties["host"].ToString() + "iVision_api/Ticket/WorkLogEditSave/?id=" + EditWorkLogId.ToString() + "&date=" + EditWorklogDateInput + "&inputtime=" + EditWorklogTimeInput + "&description=" + Uri.EscapeDataString(EditDescription ?? string.Empty);
+            var url = App.Current.Properties["host"].ToString() + "iVision_api/Ticket/WorkLogEditSave/?id=" + EditWorkLogId.ToString() + "&date=" + Uri.EscapeDataString(EditWorklogDateInput ?? string.Empty) + "&inputtime=" + Uri.EscapeDataString(EditWorklogTimeInput ?? string.Empty) + "&description=" + Uri.EscapeDataString(EditDescription ?? string.Empty);
             var response = await restClient.Get(url);
             var data = response.Data;
 

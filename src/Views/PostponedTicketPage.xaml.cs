@@ -20,7 +20,7 @@ namespace LanroTra.Views
     {
         int ticketId;
         public List<SelectListItem> mobj { get; set; }
-        bool IsValid;
+        bool IsValid = true;
 
         /// <summary>
         /// Stores the ticket id before InitializeComponent, because the page's handlers use it to
@@ -35,9 +35,9 @@ namespace LanroTra.Views
         async void postponedticket_Button_Clicked(object sender, EventArgs e)
         {
 
-            // Only a null comment is rejected here; an empty string passes this check. The button
-            // colour in postponedcomment_TextChanged treats both null and empty as missing.
-            if (postponedCommentEditor.Text != null)
+            // A missing or empty comment, like hours that failed validation, is rejected here. The
+            // button colour in postponedcomment_TextChanged treats both null and empty as missing.
+            if (IsValid && !string.IsNullOrEmpty(postponedCommentEditor.Text))
             {
                 var PostponedDate = postponedDate.Date.ToString("dd-MM-yyyy");
                 // Parts are not zero-padded, so 9:05:00 is sent as "9:5:0".
@@ -102,11 +102,16 @@ namespace LanroTra.Views
             {
                 if (!string.IsNullOrEmpty(e.NewTextValue))
                 {
-                    // Commas are removed before parsing, so "1,5" becomes "15". Writing the result
-                    // back into the same entry raises this handler again with the cleaned text.
-                    var text = e.NewTextValue.Replace(",", string.Empty);
+                    // A decimal comma becomes a decimal point, so "1,5" is sent as "1.5". Writing the
+                    // result back into the same entry raises this handler again with that text.
+                    var text = e.NewTextValue.Replace(",", ".");
                     var value = Convert.ToDecimal(text);
                     postponedTimeInput.Text = text;
+                    postponedworklogvalidationlabel.IsVisible = false;
+                    IsValid = true;
+                }
+                else
+                {
                     postponedworklogvalidationlabel.IsVisible = false;
                     IsValid = true;
                 }

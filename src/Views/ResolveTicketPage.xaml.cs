@@ -140,18 +140,22 @@ namespace LanroTra.Views
         {
             try
             {
-                // Emptying the field sets neither flag, so IsValid keeps whatever the last
-                // non-empty value gave it.
+                // An emptied field is valid again: the hours are optional when work logs exist.
                 if (!string.IsNullOrEmpty(e.NewTextValue))
                 {
-                    // Commas are stripped before parsing, so "1,5" becomes "15". Writing the
-                    // stripped text back raises this handler again, which then finds no comma to
-                    // remove.
-                    var result = e.NewTextValue.Replace(",", string.Empty);
+                    // A decimal comma becomes a decimal point, so "1,5" is sent as "1.5". Writing
+                    // the text back raises this handler again, which then finds no comma to
+                    // replace.
+                    var result = e.NewTextValue.Replace(",", ".");
                     // The parsed value is unused; the conversion only serves to throw on
                     // non-numeric input and reach the catch below.
                     decimal convertedDecimalValue = Convert.ToDecimal(result);
                     resolveTimeInput.Text = result;
+                    resolveworklogvalidationlabel.IsVisible = false;
+                    IsValid = true;
+                }
+                else
+                {
                     resolveworklogvalidationlabel.IsVisible = false;
                     IsValid = true;
                 }

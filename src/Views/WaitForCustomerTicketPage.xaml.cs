@@ -18,9 +18,9 @@ namespace LanroTra.Views {
         }
 
         private async void waitforcustomerticket_Button_Clicked(object sender, EventArgs e) {
-            // Only null is rejected here; an empty comment passes this check and is still sent to
-            // the server, while the button colour below treats empty and null alike.
-            if (waitforcustomerCommentEditor.Text != null) {
+            // A missing or empty comment is rejected here, as the button colour below treats empty
+            // and null alike.
+            if (!string.IsNullOrEmpty(waitforcustomerCommentEditor.Text)) {
                 string comment = this.waitforcustomerCommentEditor.Text;
                 bool publiccomment = waitforcustomermakePublicCheckbox.Checked;
                 // The comment is escaped so spaces, '&' or '=' in it cannot split the query;

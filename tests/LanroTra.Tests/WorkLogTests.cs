@@ -98,10 +98,13 @@ namespace LanroTra.Tests
             string screen = phone.Do("type worklogTimeInput 2u");
             Assert.Contains("Label[worklogvalidationlabel] \"" + T("admin.ticketapp.invalid.worklog") + "\"", screen);
             Assert.Contains("Button[AddWorklogBTN] \"" + T("admin.ticketapp.create") + "\" (disabled)", screen);
-
-            phone.Do("date worklogDateInput " + Iso(-4));
-            Assert.DoesNotContain("worklogvalidationlabel", phone.Do("type worklogTimeInput 0.75"));
+            // Hours that failed validation are not sent.
             phone.Do("type worklogDescInput Filter vervangen");
+            Assert.Equal(T("admin.ticketapp.comment.required"), Toast("tap AddWorklogBTN"));
+
+            // A decimal comma is a decimal point: "0,75" is sent as 0.75 hours.
+            phone.Do("date worklogDateInput " + Iso(-4));
+            Assert.DoesNotContain("worklogvalidationlabel", phone.Do("type worklogTimeInput 0,75"));
             Assert.NotNull(Toast("tap AddWorklogBTN"));
             Assert.Contains("Editor[worklogTimeInput] placeholder=\"" + T("admin.ticketapp.worklog.inputtime.placeholder") + "\" text=\"\"", phone.Screen());
 
@@ -127,7 +130,9 @@ namespace LanroTra.Tests
             int row = Logs().FindIndex(w => w.Description == "Te wijzigen");
             Assert.Contains("Editor[worklogTimePopupInput] placeholder=\"" + T("admin.ticketapp.worklog.inputtime.placeholder") + "\" text=\"0.5\"",
                 phone.Do("tap workLogTicketListView[" + row + "]/Edit"));
-            phone.Do("type worklogTimePopupInput 1.25");
+            phone.Do("type worklogTimePopupInput 2u");
+            Assert.Equal(T("admin.ticketapp.worklog.allfieldsrequired"), Toast("tap " + T("admin.ticketapp.waitforcustomersaveoptions")));
+            phone.Do("type worklogTimePopupInput 1,25");
             phone.Do("date worklogDatePopupInput " + Iso(-5));
             Assert.NotNull(Toast("tap " + T("admin.ticketapp.waitforcustomersaveoptions")));
             Assert.DoesNotContain("worklogTimePopupInput", phone.Screen());
@@ -164,8 +169,12 @@ namespace LanroTra.Tests
             Assert.Equal(T("admin.ticketapp.worklog.required"), Toast("tap resolveticketButton"));
             phone.Do("type resolveTimeInput 1u");
             Assert.Equal(T("admin.ticketapp.worklog.somefieldsareinvalid"), Toast("tap resolveticketButton"));
+            // Emptied again, the hours are no longer invalid, only missing.
+            Assert.DoesNotContain("resolveworklogvalidationlabel", phone.Do("type resolveTimeInput"));
+            Assert.Equal(T("admin.ticketapp.worklog.required"), Toast("tap resolveticketButton"));
 
-            phone.Do("type resolveTimeInput 1");
+            Assert.Contains("Editor[resolveTimeInput] placeholder=\"" + T("admin.ticketapp.worklog.inputtime.placeholder") + "\" text=\"1.5\"",
+                phone.Do("type resolveTimeInput 1,5"));
             Assert.Contains("[resolvemakePublicCheckbox] [x]", phone.Do("tap " + T("admin.ticketapp.comment.makepublic")));
             Assert.Contains("TK1010", Toast("tap resolveticketButton"));
             Assert.StartsWith("== HomePage", phone.Screen());
@@ -184,9 +193,15 @@ namespace LanroTra.Tests
 
             phone.Do("date postponedDate " + Iso(2));
             phone.Do("time postponedTime 14:30");
+            // An emptied comment and invalid hours are not sent.
+            phone.Do("type postponedCommentEditor x");
+            phone.Do("type postponedCommentEditor");
+            Assert.Equal(T("admin.ticketapp.worklog.somefieldsareinvalid"), Toast("tap postponedticketbtn"));
             phone.Do("type postponedCommentEditor Onderdeel besteld");
             Assert.Contains("[postponedmakePublicCheckbox] [x]", phone.Do("tap " + T("admin.ticketapp.postponemakepublic")));
-            phone.Do("type postponedTimeInput 0.5");
+            phone.Do("type postponedTimeInput 2u");
+            Assert.Equal(T("admin.ticketapp.worklog.somefieldsareinvalid"), Toast("tap postponedticketbtn"));
+            Assert.Contains("text=\"0.5\"", phone.Do("type postponedTimeInput 0,5"));
             phone.Do("type worklogDescInput Voorbereid");
             Assert.Contains("TK1006", Toast("tap postponedticketbtn"));
 

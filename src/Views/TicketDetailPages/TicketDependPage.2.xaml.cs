@@ -319,6 +319,7 @@ namespace LanroTra.Views.TicketDetailPages
             {
                 BackgroundColor = Color.White,
                 HorizontalOptions = LayoutOptions.Fill,
+                IsVisible = false,
                 VerticalOptions = LayoutOptions.Fill
             };
             TicketDependencyMappingListView = new ListView
@@ -349,7 +350,6 @@ namespace LanroTra.Views.TicketDetailPages
             {
                 BackgroundColor = Color.White,
                 HorizontalOptions = LayoutOptions.Fill,
-                IsVisible = false,
                 VerticalOptions = LayoutOptions.Fill
             };
             TicketDependencyOrderListView = new ListView

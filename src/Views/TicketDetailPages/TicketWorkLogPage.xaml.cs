@@ -72,10 +72,9 @@ namespace LanroTra.Views.TicketDetailPages
         private void addWorkLog_Button_Clicked(object sender, EventArgs e)
         {
             var vm = BindingContext as TicketWorklogPageViewModel;
-            // The view model is checked here, not the entries. An hour value that failed
-            // validation in the text handler can still reach AddWorkLog if the bound property is
-            // non-null.
-            if (vm.WorklogTimeInput != null && !string.IsNullOrEmpty(vm.Description))
+            // The view model is checked here, not the entries, together with IsValid, so an hour
+            // value that failed validation in the text handler does not reach AddWorkLog.
+            if (IsValid && vm.WorklogTimeInput != null && !string.IsNullOrEmpty(vm.Description))
             {
                 vm.AddWorkLog.Execute(null);
             }
@@ -88,7 +87,7 @@ namespace LanroTra.Views.TicketDetailPages
         private void editWorklogPopup_Button_Clicked(object sender, EventArgs e)
         {
             var vm = BindingContext as TicketWorklogPageViewModel;
-            if (string.IsNullOrEmpty(vm.EditWorklogTimeInput))
+            if (string.IsNullOrEmpty(vm.EditWorklogTimeInput) || !IsValid)
             {
                 DependencyService.Get<IMessage>().ShortAlert(Localization.Localization.GetString("admin.ticketapp.worklog.allfieldsrequired"));
             }
@@ -197,11 +196,11 @@ namespace LanroTra.Views.TicketDetailPages
         }
 
         /// <summary>
-        /// Validates the hours entry on each keystroke. Commas are stripped before parsing, so
-        /// "1,5" becomes "15", not 1.5. Writing the stripped text back to the entry raises this
-        /// handler again, but with no comma left that pass parses the same text and changes
-        /// nothing. Convert.ToDecimal uses the current culture, which SetTelerikCulture has set to
-        /// nl-NL date formats only, with number formats left from en-US.
+        /// Validates the hours entry on each keystroke. A decimal comma becomes a decimal point, so
+        /// "1,5" becomes "1.5". Writing that text back to the entry raises this handler again, but
+        /// with no comma left that pass parses the same text and changes nothing. Convert.ToDecimal
+        /// uses the current culture, which SetTelerikCulture has set to nl-NL date formats only,
+        /// with number formats left from en-US.
         /// </summary>
         private void WorklogTimeInput_TextChanged(object sender, TextChangedEventArgs e)
         {
@@ -209,7 +208,7 @@ namespace LanroTra.Views.TicketDetailPages
             {
                 if (!string.IsNullOrEmpty(e.NewTextValue))
                 {
-                    string name = e.NewTextValue.Replace(",", string.Empty);
+                    string name = e.NewTextValue.Replace(",", ".");
                     // Parsing is used only to throw on non-numeric input; the value itself is
                     // discarded. Text such as "abc" lands in the catch and marks the field
                     // invalid.
@@ -251,7 +250,7 @@ namespace LanroTra.Views.TicketDetailPages
             {
                 if (!string.IsNullOrEmpty(e.NewTextValue))
                 {
-                    string name = e.NewTextValue.Replace(",", string.Empty);
+                    string name = e.NewTextValue.Replace(",", ".");
                     decimal parsed = Convert.ToDecimal(name);
                     worklogTimePopupInput.Text = name;
                     worklogpopupvalidationlabel.IsVisible = false;
