@@ -291,13 +291,18 @@ namespace LanroTra.CustomStyles
                 var column = n % itemsPerRow;
 
                 // Existing children are reused by index and rebound, so a collection change does
-                // not re-inflate views that are already there.
+                // not re-inflate views that are already there, unless a template selector picks
+                // another template for the new item than for the old one.
                 if (containerChildren.Count > n)
                 {
                     if (itemTemplate != null)
                     {
                         var currentItemView = containerChildren[n];
-                        currentItemView.BindingContext = newValue[n];
+                        var selector = itemTemplate as DataTemplateSelector;
+                        if (selector != null && selector.SelectTemplate(currentItemView.BindingContext, this) != selector.SelectTemplate(newValue[n], this))
+                            containerChildren[n] = currentItemView = InflateTemplate(itemTemplate, newValue[n]);
+                        else
+                            currentItemView.BindingContext = newValue[n];
 
                         Grid.SetRow(currentItemView, row);
                         Grid.SetColumn(currentItemView, column);
@@ -337,8 +342,8 @@ namespace LanroTra.CustomStyles
         }
 
         /// <summary>
-        /// A DataTemplateSelector is resolved per item to a concrete template. Content that is not
-        /// a View gives null.
+        /// A DataTemplateSelector is resolved per item to a concrete template. A cell's content
+        /// gives the cell's View; other content that is not a View gives null.
         /// </summary>
         View InflateTemplate(DataTemplate template, object item)
         {
@@ -348,7 +353,8 @@ namespace LanroTra.CustomStyles
                  template = selector.SelectTemplate(item, this);
              }
 
-             var content = template.CreateContent() as View;
+             var created = template.CreateContent();
+             var content = created as View ?? (created as ViewCell)?.View;
              if (content != null) {
                 content.BindingContext = item;
              }
