@@ -382,10 +382,9 @@ namespace LanroTra.ViewModels
                                 }
                                 else
                                 {
-                                    // The settings screen opens after this alert whatever button
-                                    // the user presses, because the alert's answer is not read.
-                                    await Application.Current.MainPage.DisplayAlert("Permissions Denied", "Unable To Open Photo & Video Library. open app setting?", "Open", "Cancel");
-                                    CrossPermissions.Current.OpenAppSettings();
+                                    // The settings screen opens only when the user presses "Open".
+                                    if (await Application.Current.MainPage.DisplayAlert("Permissions Denied", "Unable To Open Photo & Video Library. open app setting?", "Open", "Cancel"))
+                                        CrossPermissions.Current.OpenAppSettings();
                                 }
                                 break;
                             case "Camera":
@@ -441,8 +440,8 @@ namespace LanroTra.ViewModels
                                 }
                                 else
                                 {
-                                    await Application.Current.MainPage.DisplayAlert("Permissions Denied", "Unable to take photos. open app setting?", "Open", "Cancel");
-                                    CrossPermissions.Current.OpenAppSettings();
+                                    if (await Application.Current.MainPage.DisplayAlert("Permissions Denied", "Unable to take photos. open app setting?", "Open", "Cancel"))
+                                        CrossPermissions.Current.OpenAppSettings();
                                 }
 
 
@@ -524,8 +523,8 @@ namespace LanroTra.ViewModels
                                 }
                                 else
                                 {
-                                    await Application.Current.MainPage.DisplayAlert("Permissions Denied", "Unable To Open Photo & Video Library. open app setting?", "Open", "Cancel");
-                                    CrossPermissions.Current.OpenAppSettings();
+                                    if (await Application.Current.MainPage.DisplayAlert("Permissions Denied", "Unable To Open Photo & Video Library. open app setting?", "Open", "Cancel"))
+                                        CrossPermissions.Current.OpenAppSettings();
                                 }
                                 break;
                             case "Camera":
@@ -574,8 +573,8 @@ namespace LanroTra.ViewModels
                                 }
                                 else
                                 {
-                                    await Application.Current.MainPage.DisplayAlert("Permissions Denied", "Unable to take photos. open app setting?", "Open", "Cancel");
-                                    CrossPermissions.Current.OpenAppSettings();
+                                    if (await Application.Current.MainPage.DisplayAlert("Permissions Denied", "Unable to take photos. open app setting?", "Open", "Cancel"))
+                                        CrossPermissions.Current.OpenAppSettings();
                                 }
 
 
@@ -610,16 +609,16 @@ namespace LanroTra.ViewModels
                 return new Command<TicketComment>(async (TicketComment comment) =>
                 {
                     EditCommentId = comment.Id;
-                    // Strips HTML entities first, then tags, so the editor shows plain text. A
-                    // "<br>" saved by editTicketComments is dropped here, not turned back into a
-                    // line break, so the line breaks of a re-edited comment are lost.
-                    EditComment = Regex.Replace(Regex.Replace(comment.Comment, @"&[^>]*;", string.Empty), "<[^>]*>", string.Empty);
+                    // Turns each "<br>" saved by editTicketComments back into a line break, strips
+                    // the other tags and decodes the entities, so the editor shows plain text.
+                    EditComment = System.Net.WebUtility.HtmlDecode(Regex.Replace(Regex.Replace(comment.Comment, @"<br\s*/?>", "\n", RegexOptions.IgnoreCase), "<[^>]*>", string.Empty));
                     EditMakePublic = comment.MakePublic;
                     EditCommentPopUpVisible = true;
-                    // The edit list becomes the comment's own AttachmentModelList object, not a
-                    // copy. Removing an entry from AttachmentsEdit later therefore also removes it
-                    // from that TicketComment.
-                    AttachmentsEdit = comment.AttachmentModelList;
+                    // The edit list is a copy of the comment's AttachmentModelList, so adding or
+                    // removing files in the popup leaves that TicketComment as it is; files picked
+                    // in an earlier, unsaved edit are not uploaded with this one.
+                    AttachmentsEdit = comment.AttachmentModelList.ToList();
+                    attachedEditFiles = new List<Attachments>();
                     await PickAndShowEditFile();
                     // Sets the kept attachment ids only after the edit list is rebuilt.
                     // EditCommand sends these ids back so the edited comment keeps its earlier
@@ -824,8 +823,10 @@ namespace LanroTra.ViewModels
                     if (result.Data.Success)
                     {
                         DependencyService.Get<Models.IMessage>().LongAlert(result.Data.Message);
-                        // After a successful server delete, the edit list is rebuilt here. Unlike
-                        // DeleteSelectedAttachment, that makes the row disappear at once.
+                        EditCommentAttachmentIds = string.Join("|", EditCommentAttachmentIds.Split('|').Where(x => x != attachment.Id.ToString()));
+                        // After a successful server delete, its id leaves the kept ids and the edit
+                        // list is rebuilt here. Unlike DeleteSelectedAttachment, that makes the row
+                        // disappear at once.
                         if (AttachmentsEdit.Where(x => x.Id == attachment.Id).Any())
                         {
                             var deleteDocu = AttachmentsEdit.Where(x => x.AttachmentName == attachment.AttachmentName).FirstOrDefault();
@@ -869,8 +870,6 @@ namespace LanroTra.ViewModels
             }
             else
             {
-                // The kept EditCommentAttachmentIds string is not changed by either branch here. A
-                // server-deleted id can still be sent on save.
                 if (attachedEditFiles.Where(x => x.AttachmentName == attachment.AttachmentName).Any())
                 {
                     var deleteBatch = attachedEditFiles.Where(x => x.AttachmentName == attachment.AttachmentName).FirstOrDefault();
@@ -969,15 +968,14 @@ namespace LanroTra.ViewModels
         {
 
             // IsRunning blocks a second tap while a post is in flight. It is reset on each path
-            // that reaches the server's reply. If an upload fails it stays true, and later adds
-            // are ignored until the page is built again.
+            // that reaches the server's reply, and when the upload fails.
             if (!IsRunning)
             {
                 IsBusy = true;
                 IsRunning = true;
 
                 // With files waiting, the comment is only inserted after they upload. If the
-                // upload fails, nothing is posted and no message is shown.
+                // upload fails, nothing is posted and a message says so; the text and files stay.
                 if (attachedFiles.Count > 0)
                 {
                     var client1 = new CommonServices();
@@ -1020,6 +1018,11 @@ namespace LanroTra.ViewModels
                             DependencyService.Get<Models.IMessage>().ShortAlert(Localization.Localization.GetString("admin.ticketapp.comment.add"));
                         }
                     }
+                    else
+                    {
+                        IsRunning = false;
+                        DependencyService.Get<Models.IMessage>().ShortAlert(Localization.Localization.GetString("admin.ticketapp.comment.add"));
+                    }
                 }
                 else
                 {
@@ -1059,7 +1062,7 @@ namespace LanroTra.ViewModels
             {
                 IsBusy = true;
                 // Same order as adding: upload the new files first, then save the comment with
-                // their ids. A failed upload does not save the edit and shows nothing.
+                // their ids. A failed upload does not save the edit and says so.
                 if (attachedEditFiles.Count > 0)
                 {
                     var client1 = new CommonServices();
@@ -1102,6 +1105,10 @@ namespace LanroTra.ViewModels
                         {
                             DependencyService.Get<Models.IMessage>().ShortAlert(Localization.Localization.GetString("admin.ticketapp.comment.edit"));
                         }
+                    }
+                    else
+                    {
+                        DependencyService.Get<Models.IMessage>().ShortAlert(Localization.Localization.GetString("admin.ticketapp.comment.edit"));
                     }
                 }
                 else

@@ -136,6 +136,42 @@ namespace LanroTra.Tests
         }
 
         [Fact]
+        public void EditShowsTheSavedTextAndTakesNoFileOfAnEditClosedUnsaved()
+        {
+            OpenComments("TK1001");
+            phone.Do("type commentsEditor Tweede bezoek gepland");
+            phone.Do("tap AddCommentBTN");
+            // A file picked in an edit that is closed unsaved is not uploaded with the next edit.
+            phone.Do($"tap TicketCommentListView[{Row("Onderdelen besteld")}]/Edit");
+            phone.Do("tap editAttachmentButton");
+            phone.Do("answer Document");
+            phone.Do("attach " + NewFile("pakbon.txt", "2x thermokoppel"));
+            phone.Do("tap " + T("admin.ticketapp.cancel"));
+            int row = Row("Tweede bezoek");
+            phone.Do($"tap TicketCommentListView[{row}]/Edit");
+            phone.Do("type commentsEditorPopupInput Druk 2 & 3 bar; getest");
+            phone.Do("tap " + T("admin.ticketapp.waitforcustomersaveoptions"));
+            Assert.Empty(Comments()[row].AttachmentModelList);
+
+            // Reopened, the editor shows the text as it was saved.
+            Assert.Contains("text=\"Druk 2 & 3 bar; getest\"", phone.Do($"tap TicketCommentListView[{row}]/Edit"));
+        }
+
+        [Fact]
+        public void AddCommentWhoseUploadFailsSaysSoEachTime()
+        {
+            OpenComments("TK1001");
+            phone.Do("type commentsEditor Meting gedaan");
+            phone.Do("tap attachmentButton");
+            phone.Do("answer Document");
+            phone.Do("attach " + NewFile("meting.txt", "12,5 bar"));
+            f.Server.StopAsync().GetAwaiter().GetResult();
+            for (int i = 0; i < 2; i++)
+                Assert.Equal(T("admin.ticketapp.comment.add"), f.Toast("tap AddCommentBTN"));
+            Assert.Contains("\"meting.txt\"", phone.Screen());
+        }
+
+        [Fact]
         public void DeleteOwnCommentAfterConfirmOthersCannotBeEditedOrDeleted()
         {
             OpenComments("TK1001");
