@@ -61,10 +61,10 @@ namespace LanroTra
         private async void onMenuItemSelected(object sender, SelectedItemChangedEventArgs e)
         {
             MasterPageItems master = (MasterPageItems)e.SelectedItem;
-            Type page = master.TragetType;
+            Type page = master.TargetType;
             Type logout = typeof(LoginPage);
             // The logout entry is recognised by its target type, not by its id.
-            if (master.TragetType == logout)
+            if (master.TargetType == logout)
             {
                 string applicationURI = Application.Current.Properties["host"].ToString() + "ixteVio_api/Customer/logout";
                 CustomerServices cs = new CustomerServices();

@@ -11,6 +11,6 @@ namespace LanroTra.MenuItems
 		/// <summary>
 		/// Holds a Type, not an instance.
 		/// </summary>
-		public Type TragetType { get; set; }
+		public Type TargetType { get; set; }
 	}
 }
