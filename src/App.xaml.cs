@@ -45,11 +45,9 @@ namespace LanroTra
                 {
                     if (Application.Current.Properties["A.customer"] != null && Application.Current.Properties["authtoken"] != null)
                     {
-                        // This local shadows the MainPage property; only this.MainPage changes the
-                        // page shown.
-                        var MainPage = new MainPage();
-                        MainPage.Detail = new NavigationPage(new Views.HomePage());
-                        this.MainPage = MainPage;
+                        var mainPage = new MainPage();
+                        mainPage.Detail = new NavigationPage(new Views.HomePage());
+                        this.MainPage = mainPage;
                     }
                     else
                     {
@@ -134,9 +132,9 @@ namespace LanroTra
                 // Without a saved "languageId", languageId=3 is requested.
                 if (Application.Current.Properties.ContainsKey("languageId"))
                 {
-                    var lan = Application.Current.Properties["languageId"];
+                    var languageId = Application.Current.Properties["languageId"];
                     CommonServices services = new CommonServices();
-                    var resultLocalize = await services.GetLocalizeList(url + $"ivision_api/InstalltionAPI/GetLocalizList/?languageId={lan}&resourceName=admin.ticketapp");
+                    var resultLocalize = await services.GetLocalizeList(url + $"ivision_api/InstalltionAPI/GetLocalizList/?languageId={languageId}&resourceName=admin.ticketapp");
                     var data = resultLocalize;
                     // The texts are written to the file and then read back, so LocalizationData
                     // matches the stored copy.
