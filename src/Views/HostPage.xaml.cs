@@ -42,9 +42,9 @@ namespace LanroTra.Views
             if (!string.IsNullOrEmpty(HostEntry.Text))
             {
                 IsBusy.IsVisible = true;
-                string uriBuilder = "http://" + HostEntry.Text.Trim() + "/ixteVio_api/InstalltionAPI/GetDomain";
+                string url = "http://" + HostEntry.Text.Trim() + "/ixteVio_api/InstalltionAPI/GetDomain";
                 CommonServices services = new CommonServices();
-                var result = await services.GetDomain(uriBuilder);
+                var result = await services.GetDomain(url);
                 if (result != null)
                 {
                     if (result.Success)
@@ -61,21 +61,21 @@ namespace LanroTra.Views
                     else
                     {
                         IsBusy.IsVisible = false;
-                        var x = Localization.Localization.GetString("admin.ticketapp.invalidhost") == "admin.ticketapp.invalidhost" && gotologin.IsVisible == false ? "Invalid host" : Localization.Localization.GetString("admin.ticketapp.invalidhost");
-                        DependencyService.Get<IMessage>().LongAlert(x);
+                        var message = Localization.Localization.GetString("admin.ticketapp.invalidhost") == "admin.ticketapp.invalidhost" && gotologin.IsVisible == false ? "Invalid host" : Localization.Localization.GetString("admin.ticketapp.invalidhost");
+                        DependencyService.Get<IMessage>().LongAlert(message);
                     }
                 }
                 else
                 {
                     IsBusy.IsVisible = false;
-                    var x = Localization.Localization.GetString("admin.ticketapp.invalidhost") == "admin.ticketapp.invalidhost" && gotologin.IsVisible == false ? "Invalid host" : Localization.Localization.GetString("admin.ticketapp.invalidhost");
-                    DependencyService.Get<IMessage>().LongAlert(x);
+                    var message = Localization.Localization.GetString("admin.ticketapp.invalidhost") == "admin.ticketapp.invalidhost" && gotologin.IsVisible == false ? "Invalid host" : Localization.Localization.GetString("admin.ticketapp.invalidhost");
+                    DependencyService.Get<IMessage>().LongAlert(message);
                 }
             }
             else
             {
-                var x = Localization.Localization.GetString("admin.ticketapp.emptyhost") == "admin.ticketapp.emptyhost" && gotologin.IsVisible == false ? "Host Feild Is Empty" : Localization.Localization.GetString("admin.ticketapp.emptyhost");
-                DependencyService.Get<IMessage>().ShortAlert(x);
+                var message = Localization.Localization.GetString("admin.ticketapp.emptyhost") == "admin.ticketapp.emptyhost" && gotologin.IsVisible == false ? "Host Feild Is Empty" : Localization.Localization.GetString("admin.ticketapp.emptyhost");
+                DependencyService.Get<IMessage>().ShortAlert(message);
             }
         }
 

@@ -93,10 +93,10 @@ namespace LanroTra.Views {
 
                 string host = Application.Current.Properties["host"].ToString();
                 string RestUrl = host + "ixteVio_api/Customer/SignIn/?Username=" + changeASCII(username.Text) + "&Password=" + changeASCII(userpassword.Text);
-                CustomerServices servies = new CustomerServices();
-                LoginModel obj = await servies.CustomerLogin(RestUrl);
+                CustomerServices services = new CustomerServices();
+                LoginModel login = await services.CustomerLogin(RestUrl);
 
-                if (obj.Success) {
+                if (login.Success) {
                     this.BindingContext = new { IsBusy = false };
                     CommonServices common = new CommonServices();
                     if (common.GetToken() != null) {
@@ -110,7 +110,7 @@ namespace LanroTra.Views {
                 }
                 else { 
                     this.BindingContext = new { IsBusy = false };
-                    DependencyService.Get<IMessage>().ShortAlert(obj.Message);
+                    DependencyService.Get<IMessage>().ShortAlert(login.Message);
                 }
             }
         }
@@ -125,9 +125,9 @@ namespace LanroTra.Views {
         }
 
         public async Task GetLocalizeList(int languageId) {
-            CommonServices serives = new CommonServices();
-            string resourcesKey = Application.Current.Properties["host"].ToString() + "ixtevio_api/InstalltionAPI/GetLocalizList/?languageId=" + languageId + "&&resourceName=admin.ticketapp";
-            var data = await serives.GetLocalizeList(resourcesKey);
+            CommonServices services = new CommonServices();
+            string url = Application.Current.Properties["host"].ToString() + "ixtevio_api/InstalltionAPI/GetLocalizList/?languageId=" + languageId + "&&resourceName=admin.ticketapp";
+            var data = await services.GetLocalizeList(url);
             IFileReadWrite.WriteData(data);
             App.LocalizationData = IFileReadWrite.ReadData();
         }
@@ -188,9 +188,9 @@ namespace LanroTra.Views {
         private async void LanguageListView_ItemSelected(object sender, SelectedItemChangedEventArgs e) {
             Obj item = (Obj)e.SelectedItem;
             LanguagesListPopupView.IsVisible = false;
-            CommonServices serives = new CommonServices();
-            string resourcesKey = Application.Current.Properties["host"].ToString() + "ixtevio_api/InstalltionAPI/GetLocalizList/?languageId=" + item.Id + "&&resourceName=admin.ticketapp";
-            var data = await serives.GetLocalizeList(resourcesKey);
+            CommonServices services = new CommonServices();
+            string url = Application.Current.Properties["host"].ToString() + "ixtevio_api/InstalltionAPI/GetLocalizList/?languageId=" + item.Id + "&&resourceName=admin.ticketapp";
+            var data = await services.GetLocalizeList(url);
             IFileReadWrite.WriteData(data);
             Dictionary<string, string> localizationData = IFileReadWrite.ReadData();
             if (localizationData != null) {
