@@ -134,8 +134,7 @@ namespace LanroTra
                 {
                     var languageId = Application.Current.Properties["languageId"];
                     CommonServices services = new CommonServices();
-                    var resultLocalize = await services.GetLocalizeList(url + $"ivision_api/InstalltionAPI/GetLocalizList/?languageId={languageId}&resourceName=admin.ticketapp");
-                    var data = resultLocalize;
+                    var data = await services.GetLocalizeList(url + $"ivision_api/InstalltionAPI/GetLocalizList/?languageId={languageId}&resourceName=admin.ticketapp");
                     // The texts are written to the file and then read back, so LocalizationData
                     // matches the stored copy.
                     IFileReadWrite.WriteData(data);
@@ -145,8 +144,7 @@ namespace LanroTra
                 else
                 {
                     CommonServices services = new CommonServices();
-                    var resultLocalize = await services.GetLocalizeList(url + "ivision_api/InstalltionAPI/GetLocalizList/?languageId=3&resourceName=admin.ticketapp");
-                    var data = resultLocalize;
+                    var data = await services.GetLocalizeList(url + "ivision_api/InstalltionAPI/GetLocalizList/?languageId=3&resourceName=admin.ticketapp");
                     IFileReadWrite.WriteData(data);
                     LocalizationData = IFileReadWrite.ReadData();
                     await Application.Current.SavePropertiesAsync();

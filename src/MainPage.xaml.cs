@@ -29,9 +29,7 @@ namespace LanroTra
             var webapiconnect = Application.Current.Properties["host"].ToString();
             string applicationURI = webapiconnect + "ixteVio_api/Customer/GetLoginCustomerCredentials";
             CustomerServices cs = new CustomerServices();
-            var loginresponse = await cs.CustomerInfo(applicationURI);
-            CustomerInfoModel loginresponsemodel = null;
-             loginresponsemodel = loginresponse;
+            var loginresponsemodel = await cs.CustomerInfo(applicationURI);
             if (loginresponsemodel != null)
             {
                 // Only an empty string gets the placeholder; a null AvatarUrl is bound as is.

@@ -25,8 +25,7 @@ namespace LanroTra.Helper
         {
             string folderPath = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
             string fileName = Path.Combine(folderPath, "LanroTraLocalization.json");
-            var localData = Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(fileName));
-            return localData;
+            return Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(fileName));
         }
     }
 }

@@ -42,8 +42,7 @@ namespace LanroTra.Localization
 					// Loads the file only once. If the read throws, the field stays null and the
 					// next call tries again.
 					App.LocalizationData = Helper.IFileReadWrite.ReadData();
-					var i = App.LocalizationData[Localizationkey];
-					return i;
+					return App.LocalizationData[Localizationkey];
 				}
 			}
 
@@ -72,8 +71,7 @@ namespace LanroTra.Localization
 						return Localizationkey;
 					}
 					App.LocalizationData = Helper.IFileReadWrite.ReadData();
-					var i = App.LocalizationData[Localizationkey];
-					return i;
+					return App.LocalizationData[Localizationkey];
 				}
 			}
 

@@ -39,8 +39,7 @@ namespace LanroTra.Views
             // Application.Current.Properties must already hold "host", or the indexer throws.
             string url = Application.Current.Properties["host"].ToString() + "ixtevio_api/InstalltionAPI/GetLocalizList/?languageId=" + item.Id + "&&resourceName=admin.ticketapp";
 
-            var response = await _common.GetLocalizeList(url);
-            string data = response;
+            var data = await _common.GetLocalizeList(url);
 
             // The texts are written and then read back, so the in-memory dictionary matches what
             // is stored on disk.
