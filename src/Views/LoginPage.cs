@@ -25,7 +25,7 @@ namespace LanroTra.Views {
         /// </summary>
         private void InitializeComponent() {
             string Translate(string key) =>
-                (string)((global::Xamarin.Forms.Xaml.IMarkupExtension)new global::LanroTra.Localization.Localization { Localizationkey = key }).ProvideValue(null);
+                (string)new global::LanroTra.Localization.Localization { Localizationkey = key }.ProvideValue(null);
 
             Grid CreateFieldGrid() {
                 var fieldGrid = new Grid {
