@@ -18,7 +18,7 @@ namespace LanroTra.Views {
             }else{
                 Recoverybtn.IsEnabled = false;
 				Recoverybtn.BackgroundColor = Color.LightGray;
-				Recoverybtn.TextColor = Color.FromHex("#BD1721");
+				Recoverybtn.TextColor = (Color)Application.Current.Resources["ThemeColor"];
             }
 		}
 
@@ -44,7 +44,7 @@ namespace LanroTra.Views {
             }else{
                 Recoverybtn.IsEnabled = false;
 				Recoverybtn.BackgroundColor = Color.LightGray;
-				Recoverybtn.TextColor = Color.FromHex("#BD1721");
+				Recoverybtn.TextColor = (Color)Application.Current.Resources["ThemeColor"];
             }
         }		
 	}
