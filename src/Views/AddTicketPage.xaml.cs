@@ -24,7 +24,7 @@ namespace LanroTra.Views
         #endregion
 
         #region properties
-        public List<Obj> companyies { get; set; }
+        public List<Obj> companies { get; set; }
         public List<ContactList> contactList { get; set; }
         public List<InternalCompanyList> internalCompanyList { get; set; }
         public List<DelieveryAddressList> delieveryAddressList { get; set; }
@@ -52,24 +52,24 @@ namespace LanroTra.Views
                 string domain = Application.Current.Properties["host"].ToString() + "iVision_api/api/Company/GetAllCompanies";
                 // The same upper-cased term is matched against ID, NAME and COMPANY in one
                 // request.
-                string selected = Uri.EscapeDataString(((CustomStyles.CustomEntry)sender).Text.ToUpper());
-                string regex = $"?regex[ID]={selected}&regex[NAME]={selected}&regex[COMPANY]={selected}";
+                string term = Uri.EscapeDataString(((CustomStyles.CustomEntry)sender).Text.ToUpper());
+                string regex = $"?regex[ID]={term}&regex[NAME]={term}&regex[COMPANY]={term}";
 
                 var companyApi = new Services.RestClient<CompanyList>();
                 var result = await companyApi.Get(domain + regex);
-                var company = result.Data;
+                var companyList = result.Data;
 
                 // When nothing matches, the earlier result list keeps its items and visibility.
-                if(company != null && company.TotalCount > 0)
+                if(companyList != null && companyList.TotalCount > 0)
                 {
-                    companyies = new List<Obj>();
-                    foreach (var item in company.Data)
+                    companies = new List<Obj>();
+                    foreach (var item in companyList.Data)
                     {
                         var companyItem = new Obj();
                         companyItem = item;
-                        companyies.Add(companyItem);
+                        companies.Add(companyItem);
                     }
-                    ctcompanyListView.ItemsSource = companyies;
+                    ctcompanyListView.ItemsSource = companies;
                     ctcompanyListView.IsVisible = true;
                 }
             }
@@ -95,8 +95,8 @@ namespace LanroTra.Views
         {
             var api = new Services.RestClient<GetTicketInfoModel>();
             string domain = Application.Current.Properties["host"].ToString() + "iVision_api/Ticket/GetTicketInfoByCompany/?companyId="+ id.ToString();
-            var apilResult = await api.Get(domain);
-            var apiList = apilResult.Data;
+            var apiResult = await api.Get(domain);
+            var apiList = apiResult.Data;
             
             if (apiList != null)
             {
@@ -105,8 +105,8 @@ namespace LanroTra.Views
                 // to the pickers.
                 foreach (var item in apiList.ContactList)
                 {
-                    var obj = new ContactList() { Disabled = item.Disabled, Group = item.Group, Selected = item.Selected, Text = item.Text, Value = item.Value };
-                    contactList.Add(obj);
+                    var contact = new ContactList() { Disabled = item.Disabled, Group = item.Group, Selected = item.Selected, Text = item.Text, Value = item.Value };
+                    contactList.Add(contact);
                 }
                
                 ctcontact.ItemsSource = contactList;
@@ -115,8 +115,8 @@ namespace LanroTra.Views
                 internalCompanyList = new List<InternalCompanyList>();
                 foreach (var item in apiList.InternalCompanyList)
                 {
-                    var obj = new InternalCompanyList() { Disabled = item.Disabled, Group = item.Group, Selected = item.Selected, Text = item.Text, Value = item.Value };
-                    internalCompanyList.Add(obj);
+                    var internalCompany = new InternalCompanyList() { Disabled = item.Disabled, Group = item.Group, Selected = item.Selected, Text = item.Text, Value = item.Value };
+                    internalCompanyList.Add(internalCompany);
                 }
                 ctinternalcompany.ItemsSource = internalCompanyList;
                 // When no entry is flagged Selected, FirstOrDefault gives null and IndexOf returns
@@ -129,8 +129,8 @@ namespace LanroTra.Views
                 delieveryAddressList = new List<DelieveryAddressList>();
                 foreach (var item in apiList.DelieveryAddressList)
                 {
-                    var obj = new DelieveryAddressList() { Disabled = item.Disabled, Group = item.Group, Selected = item.Selected, Text = item.Text, Value = item.Value };
-                    delieveryAddressList.Add(obj);
+                    var address = new DelieveryAddressList() { Disabled = item.Disabled, Group = item.Group, Selected = item.Selected, Text = item.Text, Value = item.Value };
+                    delieveryAddressList.Add(address);
                 }
                 ctaddress.ItemsSource= delieveryAddressList;
                 ctaddress.SelectedIndex = 0;
@@ -154,9 +154,9 @@ namespace LanroTra.Views
             else
             {
                 string CompanyID = ctcompany.ReturnCommandParameter?.ToString();
-                ContactList ContactID = (ContactList)ctcontact.SelectedItem;
-                InternalCompanyList InternalCompanyId = (InternalCompanyList)ctinternalcompany.SelectedItem;
-                DelieveryAddressList AddressID = (DelieveryAddressList)ctaddress.SelectedItem;
+                ContactList Contact = (ContactList)ctcontact.SelectedItem;
+                InternalCompanyList InternalCompany = (InternalCompanyList)ctinternalcompany.SelectedItem;
+                DelieveryAddressList Address = (DelieveryAddressList)ctaddress.SelectedItem;
                 string Subject = ctsubject.Text;
                 string DescriptionInternal = ctinternalDescription.Text;
                 string DescriptionExternal = ctexternalDescription.Text;
@@ -165,7 +165,7 @@ namespace LanroTra.Views
                 {
                     DependencyService.Get<IMessage>().ShortAlert(Localization.Localization.GetString("admin.ticketapp.required.internalcompanyid"));
                 }
-                else if (Convert.ToInt32(InternalCompanyId.Value) <= 0)
+                else if (Convert.ToInt32(InternalCompany.Value) <= 0)
                 {
                     DependencyService.Get<IMessage>().ShortAlert(Localization.Localization.GetString("admin.ticketapp.required.internalcompanyid"));
                 }
@@ -178,7 +178,7 @@ namespace LanroTra.Views
                     var api = new Services.RestClient<BaseModel>();
                     // Subject and both descriptions are URI-escaped; a null description is sent as
                     // an empty string.
-                    string domain = Application.Current.Properties["host"].ToString() + "iVision_api/Ticket/CreateTicket?CompanyId=" + CompanyID + "&ContactId=" + ContactID.Value + "&InternalCompanyId=" + InternalCompanyId.Value + "&AddressId=" + AddressID.Value + "&Subject=" + Uri.EscapeDataString(Subject) + "&DescriptionInternal=" + Uri.EscapeDataString(DescriptionInternal ?? string.Empty) + "&DescriptionExternal=" + Uri.EscapeDataString(DescriptionExternal ?? string.Empty);
+                    string domain = Application.Current.Properties["host"].ToString() + "iVision_api/Ticket/CreateTicket?CompanyId=" + CompanyID + "&ContactId=" + Contact.Value + "&InternalCompanyId=" + InternalCompany.Value + "&AddressId=" + Address.Value + "&Subject=" + Uri.EscapeDataString(Subject) + "&DescriptionInternal=" + Uri.EscapeDataString(DescriptionInternal ?? string.Empty) + "&DescriptionExternal=" + Uri.EscapeDataString(DescriptionExternal ?? string.Empty);
                     var apiResult = await api.Get(domain);
                     var apiModel = apiResult.Data;
                     var data = apiModel;
