@@ -169,7 +169,7 @@ namespace LanroTra.Views
         {
             // The localization markup extension is called directly, so labels built in code
             // resolve the same keys as XAML. ProvideValue gets a null service provider.
-            IMarkupExtension extension = new LanroTra.Localization.Localization { Localizationkey = key };
+            var extension = new LanroTra.Localization.Localization { Localizationkey = key };
             return (string)extension.ProvideValue(null);
         }
 

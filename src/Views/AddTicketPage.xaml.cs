@@ -65,9 +65,7 @@ namespace LanroTra.Views
                     companies = new List<Obj>();
                     foreach (var item in companyList.Data)
                     {
-                        var companyItem = new Obj();
-                        companyItem = item;
-                        companies.Add(companyItem);
+                        companies.Add(item);
                     }
                     ctcompanyListView.ItemsSource = companies;
                     ctcompanyListView.IsVisible = true;
@@ -181,7 +179,6 @@ namespace LanroTra.Views
                     string domain = Application.Current.Properties["host"].ToString() + "iVision_api/Ticket/CreateTicket?CompanyId=" + CompanyID + "&ContactId=" + Contact.Value + "&InternalCompanyId=" + InternalCompany.Value + "&AddressId=" + Address.Value + "&Subject=" + Uri.EscapeDataString(Subject) + "&DescriptionInternal=" + Uri.EscapeDataString(DescriptionInternal ?? string.Empty) + "&DescriptionExternal=" + Uri.EscapeDataString(DescriptionExternal ?? string.Empty);
                     var apiResult = await api.Get(domain);
                     var apiModel = apiResult.Data;
-                    var data = apiModel;
                     // A ticket counts as created only when the call succeeds, a body is returned
                     // and that body reports Success. Only then does the page return to the root.
                     if (apiResult.Success)
