@@ -135,26 +135,26 @@ namespace LanroTra.Views
 
                 if (result.Success)
                 {
-                    TicketModelGroup Ticket = result.Data;
+                    TicketModelGroup ticketGroups = result.Data;
                     StackLayout combinelist = new StackLayout();
                     StackLayout someallllll = new StackLayout();
 
                     // Each entry is one group, which becomes a header plus a column of ticket
                     // cards. An empty Data collection shows a single localized "no tickets" label
                     // instead.
-                    if (Ticket.Data.Count > 0)
+                    if (ticketGroups.Data.Count > 0)
                     {
-                        foreach (var listTicket in Ticket.Data)
+                        foreach (var listTicket in ticketGroups.Data)
                         {
-                            var summarys = new StackLayout();
-                            summarys.Children.Clear();
+                            var ticketCards = new StackLayout();
+                            ticketCards.Children.Clear();
                             someallllll.Children.Clear();
                             someallllll.BackgroundColor = Color.White;
 
                             foreach (var TicketSingleModel in listTicket.TicketModelList)
                             {
                                 #region Listview
-                                var CustomFrame1 = new CustomStyles.CustomFrame
+                                var borderFrame = new CustomStyles.CustomFrame
                                 {
                                     BackgroundColor = Color.LightGray,
                                     Margin = 0,
@@ -165,18 +165,18 @@ namespace LanroTra.Views
                                 ticketTap.Tapped += async (s, e) =>
                                 {
                                     BindingContext = new { IsBusy = true };
-                                    var httpClients = new RestClient<TicketDetailModel>();
+                                    var detailClient = new RestClient<TicketDetailModel>();
                                     // The detail request uses the ticket Id captured for this
                                     // card. Only a successful result opens the detail page; a
                                     // failed one shows its description.
-                                    var results = await httpClients.Get(Application.Current.Properties["host"].ToString() + "ixteVio_api/Ticket/EditTicket/?Id=" + TicketSingleModel.Id.ToString());
+                                    var detailResult = await detailClient.Get(Application.Current.Properties["host"].ToString() + "ixteVio_api/Ticket/EditTicket/?Id=" + TicketSingleModel.Id.ToString());
 
                                     // The detail page title is the localized title text, then " |
                                     // ", then the ticket's UniqueNumber.
-                                    if (results.Success)
-                                        await Navigation.PushAsync(new TicketDetailPage(results.Data) { Title = Localization.Localization.GetString("admin.ticketapp.ticketdetailtittle") + " | " + results.Data.UniqueNumber }, true);
+                                    if (detailResult.Success)
+                                        await Navigation.PushAsync(new TicketDetailPage(detailResult.Data) { Title = Localization.Localization.GetString("admin.ticketapp.ticketdetailtittle") + " | " + detailResult.Data.UniqueNumber }, true);
                                     else
-                                        DependencyService.Get<IMessage>().ShortAlert(results.Description);
+                                        DependencyService.Get<IMessage>().ShortAlert(detailResult.Description);
                                     BindingContext = new { IsBusy = false };
                                 };
 
@@ -318,9 +318,9 @@ namespace LanroTra.Views
                                     HasShadow = true,
                                     Padding = 0,
                                 };
-                                CustomFrame1.Content = ticketLayout;
-                                shadowFrame.Content = CustomFrame1;
-                                summarys.Children.Add(shadowFrame);
+                                borderFrame.Content = ticketLayout;
+                                shadowFrame.Content = borderFrame;
+                                ticketCards.Children.Add(shadowFrame);
                                 #endregion
                             }
 
@@ -361,7 +361,7 @@ namespace LanroTra.Views
                             }
                             DateNameIcon.Children.Add(DateIconImage);
 
-                            var summary = new Grid
+                            var groupHeader = new Grid
                             {
                                 RowDefinitions = {
                                     new RowDefinition { Height = 40 }
@@ -376,7 +376,7 @@ namespace LanroTra.Views
                                 }
                             };
 
-                            var RedFrame = new CustomStyles.CustomFrame
+                            var groupFrame = new CustomStyles.CustomFrame
                             {
                                 HasShadow = true,
                                 BackgroundColor = Color.White,
@@ -385,14 +385,14 @@ namespace LanroTra.Views
                             };
 
                             combinelist.HorizontalOptions = LayoutOptions.Center;
-                            combinelist.Children.Add(summary);
-                            combinelist.Children.Add(summarys);
+                            combinelist.Children.Add(groupHeader);
+                            combinelist.Children.Add(ticketCards);
 
                             var groupLayout = new StackLayout();
-                            groupLayout.Children.Add(summary);
-                            groupLayout.Children.Add(summarys);
-                            RedFrame.Content = groupLayout;
-                            combinelist.Children.Add(RedFrame);
+                            groupLayout.Children.Add(groupHeader);
+                            groupLayout.Children.Add(ticketCards);
+                            groupFrame.Content = groupLayout;
+                            combinelist.Children.Add(groupFrame);
                         }
                     }
                     else
@@ -430,7 +430,7 @@ namespace LanroTra.Views
                         BindingContext = new { IsBusy = false };
                     };
 
-                    var Load = new StackLayout
+                    var loadMoreButton = new StackLayout
                     {
                         Children = {
                             new Frame
@@ -454,7 +454,7 @@ namespace LanroTra.Views
                         },
                     };
 
-                    var Content = new Grid
+                    var listContent = new Grid
                     {
                         RowDefinitions = {
                             new RowDefinition { Height = new GridLength(1, GridUnitType.Auto) },
@@ -469,11 +469,11 @@ namespace LanroTra.Views
                     // PageSize just sent. With PageSize 20, a Total of 20 shows it, while a Total
                     // of 15 hides it.
                     if (result.Data.Total == PageSize) {
-                        Content.Children.Add(Load, 0, 1);
+                        listContent.Children.Add(loadMoreButton, 0, 1);
                     }
                     // Replacing the ScrollView content discards every previously built card and
                     // its tap handler.
-                    Ticketlist.Content = Content;
+                    Ticketlist.Content = listContent;
                 }
                 else
                 {
@@ -528,14 +528,14 @@ namespace LanroTra.Views
             customerServices = new CustomerServices();
             var host = Application.Current.Properties["host"].ToString();
             var Url = host + "ixteVio_api/Customer/GetLoginCustomerCredentials";
-            var results = await customerServices.CustomerInfo(Url);
-            if (results.Success)
+            var customerInfo = await customerServices.CustomerInfo(Url);
+            if (customerInfo.Success)
             {
-                await DisplayAlert(results.EmployeeFullName, results.Function, "OK");
+                await DisplayAlert(customerInfo.EmployeeFullName, customerInfo.Function, "OK");
             }
             else
             {
-                await DisplayAlert("Failed", results.Message, "Close");
+                await DisplayAlert("Failed", customerInfo.Message, "Close");
             }
         }
         /// <summary>
