@@ -137,7 +137,6 @@ namespace LanroTra.Views
                 {
                     TicketModelGroup ticketGroups = result.Data;
                     StackLayout combinelist = new StackLayout();
-                    StackLayout someallllll = new StackLayout();
 
                     // Each entry is one group, which becomes a header plus a column of ticket
                     // cards. An empty Data collection shows a single localized "no tickets" label
@@ -148,8 +147,6 @@ namespace LanroTra.Views
                         {
                             var ticketCards = new StackLayout();
                             ticketCards.Children.Clear();
-                            someallllll.Children.Clear();
-                            someallllll.BackgroundColor = Color.White;
 
                             foreach (var TicketSingleModel in listTicket.TicketModelList)
                             {
