@@ -246,7 +246,7 @@ namespace LanroTra.Views
                 !string.IsNullOrEmpty(DescriptionInternal) && 
                 !string.IsNullOrEmpty(DescriptionExternal))
             {
-                AddTicketBTN.BackgroundColor = Color.FromHex("#BD1721");
+                AddTicketBTN.BackgroundColor = (Color)Application.Current.Resources["ThemeColor"];
             }
         }
         #endregion

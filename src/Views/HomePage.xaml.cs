@@ -433,7 +433,7 @@ namespace LanroTra.Views
                             new Frame
                             {
                                 Padding = new Thickness(10, 5),
-                                BackgroundColor = Color.FromHex("#BD1721"),
+                                BackgroundColor = (Color)Application.Current.Resources["ThemeColor"],
                                 CornerRadius = 15,
                                 HasShadow = false,
                                 HeightRequest = 25,
