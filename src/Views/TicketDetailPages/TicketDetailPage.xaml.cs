@@ -297,44 +297,44 @@ namespace LanroTra.Views.TicketDetailPages {
         /// with null or empty text do nothing.
         /// </summary>
         private async void Clipboard_Tapped(object sender, EventArgs e) {
-            Label lable = (Label)sender;
+            Label label = (Label)sender;
             IClipboardService _Clipboard = DependencyService.Get<IClipboardService>();
             IMessage _toast = DependencyService.Get<IMessage>();
-            if (!string.IsNullOrEmpty(lable.Text)) {
-                if (lable.ClassId == "phone") {
-                    string action = await DisplayActionSheet(lable.Text, Localization.GetString("admin.ticketapp.cancel"), null, Localization.GetString("admin.ticketapp.call"), Localization.GetString("admin.ticketapp.copy"));
+            if (!string.IsNullOrEmpty(label.Text)) {
+                if (label.ClassId == "phone") {
+                    string action = await DisplayActionSheet(label.Text, Localization.GetString("admin.ticketapp.cancel"), null, Localization.GetString("admin.ticketapp.call"), Localization.GetString("admin.ticketapp.copy"));
                     // DisplayActionSheet returns the text of the chosen button. The result is
                     // therefore compared against the same localized strings used to build the
                     // sheet. Cancel, or dismissing the sheet, matches neither branch.
                     if (action == Localization.GetString("admin.ticketapp.call")) {
-                        Device.OpenUri(new Uri("tel:" + lable.Text));
+                        Device.OpenUri(new Uri("tel:" + label.Text));
                     } else if (action == Localization.GetString("admin.ticketapp.copy")) {
-                        _Clipboard.CopyToClipboard(lable.Text);
+                        _Clipboard.CopyToClipboard(label.Text);
                         _toast.ShortAlert(Localization.GetString("admin.ticketapp.textcopytoclipboard"));
                     }
-                } else if (lable.ClassId == "email") {
-                    string action = await DisplayActionSheet(lable.Text, Localization.GetString("admin.ticketapp.cancel"), null, Localization.GetString("admin.ticketapp.email"), Localization.GetString("admin.ticketapp.copy"));
+                } else if (label.ClassId == "email") {
+                    string action = await DisplayActionSheet(label.Text, Localization.GetString("admin.ticketapp.cancel"), null, Localization.GetString("admin.ticketapp.email"), Localization.GetString("admin.ticketapp.copy"));
                     if (action == Localization.GetString("admin.ticketapp.email")) {
-                        List<string> recipients = lable.Text.Split(';').ToList();
+                        List<string> recipients = label.Text.Split(';').ToList();
                         EmailMessage message = new EmailMessage() { To = recipients };
                         await Email.ComposeAsync(message);
                     } else if (action == Localization.GetString("admin.ticketapp.copy")) {
-                        _Clipboard.CopyToClipboard(lable.Text);
+                        _Clipboard.CopyToClipboard(label.Text);
                         _toast.ShortAlert(Localization.GetString("admin.ticketapp.textcopytoclipboard"));
                     }
-                } else if (lable.ClassId == "website") {
-                    string action = await DisplayActionSheet(lable.Text, Localization.GetString("admin.ticketapp.cancel"), null, Localization.GetString("admin.ticketapp.website"), Localization.GetString("admin.ticketapp.copy"));
+                } else if (label.ClassId == "website") {
+                    string action = await DisplayActionSheet(label.Text, Localization.GetString("admin.ticketapp.cancel"), null, Localization.GetString("admin.ticketapp.website"), Localization.GetString("admin.ticketapp.copy"));
                     if (action == Localization.GetString("admin.ticketapp.website")) {
-                        if (lable.Text.Contains("http")) {
-                            Device.OpenUri(new Uri(lable.Text));
+                        if (label.Text.Contains("http")) {
+                            Device.OpenUri(new Uri(label.Text));
                         } else {
-                            Device.OpenUri(new Uri("http://" + lable.Text));
+                            Device.OpenUri(new Uri("http://" + label.Text));
                         }
                     } else if (action == Localization.GetString("admin.ticketapp.copy")) {
-                        _Clipboard.CopyToClipboard(lable.Text);
+                        _Clipboard.CopyToClipboard(label.Text);
                         _toast.ShortAlert(Localization.GetString("admin.ticketapp.textcopytoclipboard"));
                     }
-                } else if (lable.ClassId == "address") {
+                } else if (label.ClassId == "address") {
                     // Only Android and iOS get a map choice. On any other platform, tapping an
                     // address does nothing.
                     if (Device.RuntimePlatform == "Android") {
@@ -342,24 +342,24 @@ namespace LanroTra.Views.TicketDetailPages {
                         if (action == Localization.GetString("admin.ticketapp.opengooglemap")) {
                             // The geo: URI with 0,0 and a q= parameter asks the map app to search
                             // for the address text rather than open a fixed coordinate.
-                            await Launcher.OpenAsync("geo:0,0?q=" + Uri.EscapeDataString(lable.Text));
+                            await Launcher.OpenAsync("geo:0,0?q=" + Uri.EscapeDataString(label.Text));
                         }
                     } else if (Device.RuntimePlatform == "iOS") {
                         string action = await Application.Current.MainPage.DisplayActionSheet(Localization.GetString("admin.ticketapp.deliveryaddress"), Localization.GetString("admin.ticketapp.cancel"), null, Localization.GetString("admin.ticketapp.openmap"), Localization.GetString("admin.ticketapp.opengooglemap"));
                         if (action == Localization.GetString("admin.ticketapp.openmap")) {
-                            await Launcher.OpenAsync("http://maps.apple.com/?q=" + Uri.EscapeDataString(lable.Text));
+                            await Launcher.OpenAsync("http://maps.apple.com/?q=" + Uri.EscapeDataString(label.Text));
                         } else if (action == Localization.GetString("admin.ticketapp.opengooglemap")) {
-                            await Launcher.OpenAsync("geo:0,0?q=" + Uri.EscapeDataString(lable.Text));
+                            await Launcher.OpenAsync("geo:0,0?q=" + Uri.EscapeDataString(label.Text));
                         }
                     }
                 } else {
-                    string action = await DisplayActionSheet(lable.Text, Localization.GetString("admin.ticketapp.cancel"), null, Localization.GetString("admin.ticketapp.copy"));
+                    string action = await DisplayActionSheet(label.Text, Localization.GetString("admin.ticketapp.cancel"), null, Localization.GetString("admin.ticketapp.copy"));
                     if (action == Localization.GetString("admin.ticketapp.copy")) {
                         // This branch fetches the clipboard service again and skips the copy if
                         // none is registered. The toast is still shown either way.
                         IClipboardService clipboardService = DependencyService.Get<IClipboardService>();
                         if (clipboardService != null) {
-                            clipboardService.CopyToClipboard(lable.Text);
+                            clipboardService.CopyToClipboard(label.Text);
                         }
                         _toast.ShortAlert(Localization.GetString("admin.ticketapp.textcopytoclipboard"));
                     }
