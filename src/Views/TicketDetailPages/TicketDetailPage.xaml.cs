@@ -111,21 +111,21 @@ namespace LanroTra.Views.TicketDetailPages {
         
         private string tappeditemname = "";
 
-        public TicketDetailPage(LanroTra.Models.TicketDetailModel TicketDetail) {
+        public TicketDetailPage(LanroTra.Models.TicketDetailModel ticketDetail) {
             InitializeComponent();
             // The view model is keyed by ticket id. ExecuteRefreshCommand later casts
             // BindingContext back to TicketDetailpageViewModel, so replacing it with another type
             // would break refresh.
-            BindingContext = new TicketDetailpageViewModel(TicketDetail.Id);
-            TitleLabel.Text = Localization.GetString("admin.ticketapp.ticketdetailtittle") + " | " + TicketDetail.UniqueNumber;
-            TicketDetailModel = TicketDetail;
+            BindingContext = new TicketDetailpageViewModel(ticketDetail.Id);
+            TitleLabel.Text = Localization.GetString("admin.ticketapp.ticketdetailtittle") + " | " + ticketDetail.UniqueNumber;
+            TicketDetailModel = ticketDetail;
             attachedFiles = new List<LanroTra.Models.Attachments>();
             Attachments = new List<LanroTra.Models.Attachments>();
             // The work log tab is shown only when the ticket allows work log management.
-            worklogbtn.IsVisible = TicketDetail.ManageWorkLog;
+            worklogbtn.IsVisible = ticketDetail.ManageWorkLog;
             // Scheduled tickets offer postpone and show start and end dates. Unscheduled tickets
             // offer waiting-for-customer instead. ExecuteRefreshCommand repeats this same toggle.
-            if (TicketDetail.Scheduled) {
+            if (ticketDetail.Scheduled) {
                 postponedBUTTON.IsVisible = true;
                 waitingForCustomerBUTTON.IsVisible = false;
                 TicketDetailStartDate.IsVisible = true;
@@ -148,17 +148,17 @@ namespace LanroTra.Views.TicketDetailPages {
                 waitingForCustomerBUTTON.BackgroundColor = Color.LightGray;
                 waitingForCustomerBUTTON.TextColor = Color.Black;
             }
-            ticketId = TicketDetail.Id;
+            ticketId = ticketDetail.Id;
             // When a field is null or empty, the localized field name is shown in its place as a
             // placeholder.
-            Company.Text = string.IsNullOrEmpty(TicketDetail.SearchCompanyName) ? Localization.GetString("admin.ticketapp.company") : TicketDetail.SearchCompanyName;
-            Address.Text = string.IsNullOrEmpty(TicketDetail.AddressName) ? Localization.GetString("admin.ticketapp.address") : TicketDetail.AddressName;
-            CompanyPhoneNumber.Text = string.IsNullOrEmpty(TicketDetail.CompanyPhoneNumber) ? Localization.GetString("admin.ticketapp.companyphone") : TicketDetail.CompanyPhoneNumber;
-            Contact.Text = string.IsNullOrEmpty(TicketDetail.ContactName) ? Localization.GetString("admin.ticketapp.contact") : TicketDetail.ContactName;
-            PhoneNumber.Text = string.IsNullOrEmpty(TicketDetail.ContactPhone) ? Localization.GetString("admin.ticketapp.contactphone") : TicketDetail.ContactPhone;
-            CellPhoneNumber.Text = string.IsNullOrEmpty(TicketDetail.ContactCellPhone) ? Localization.GetString("admin.ticketapp.contactcellphone") : TicketDetail.ContactCellPhone;
-            AssigneeName.Text = string.IsNullOrEmpty(TicketDetail.AssigneeName) ? Localization.GetString("admin.ticketapp.reportername") : TicketDetail.AssigneeName;
-            Subject.Text = string.IsNullOrEmpty(TicketDetail.Subject) ? Localization.GetString("admin.ticketapp.subject") : TicketDetail.Subject;
+            Company.Text = string.IsNullOrEmpty(ticketDetail.SearchCompanyName) ? Localization.GetString("admin.ticketapp.company") : ticketDetail.SearchCompanyName;
+            Address.Text = string.IsNullOrEmpty(ticketDetail.AddressName) ? Localization.GetString("admin.ticketapp.address") : ticketDetail.AddressName;
+            CompanyPhoneNumber.Text = string.IsNullOrEmpty(ticketDetail.CompanyPhoneNumber) ? Localization.GetString("admin.ticketapp.companyphone") : ticketDetail.CompanyPhoneNumber;
+            Contact.Text = string.IsNullOrEmpty(ticketDetail.ContactName) ? Localization.GetString("admin.ticketapp.contact") : ticketDetail.ContactName;
+            PhoneNumber.Text = string.IsNullOrEmpty(ticketDetail.ContactPhone) ? Localization.GetString("admin.ticketapp.contactphone") : ticketDetail.ContactPhone;
+            CellPhoneNumber.Text = string.IsNullOrEmpty(ticketDetail.ContactCellPhone) ? Localization.GetString("admin.ticketapp.contactcellphone") : ticketDetail.ContactCellPhone;
+            AssigneeName.Text = string.IsNullOrEmpty(ticketDetail.AssigneeName) ? Localization.GetString("admin.ticketapp.reportername") : ticketDetail.AssigneeName;
+            Subject.Text = string.IsNullOrEmpty(ticketDetail.Subject) ? Localization.GetString("admin.ticketapp.subject") : ticketDetail.Subject;
             // PrimaryAssignees must not be null, because Count is read directly. When the list is
             // empty, a single placeholder item is bound so the list never renders blank.
             if (TicketDetailModel.PrimaryAssignees.Count > 0) {
@@ -174,20 +174,20 @@ namespace LanroTra.Views.TicketDetailPages {
             CustomHtmlLabel internalLabel = new CustomHtmlLabel() { MinimumHeightRequest = 40, Margin = new Thickness(0, 10, 0, 12) };
             // Description text arrives HTML-encoded and is decoded before display. Whitespace-only
             // text counts as empty here, unlike the plain fields above, which use IsNullOrEmpty.
-            string internalText = !string.IsNullOrWhiteSpace(TicketDetail.DescriptionInternal) ? WebUtility.HtmlDecode(TicketDetail.DescriptionInternal) : Localization.GetString("admin.ticketapp.description.internal");
+            string internalText = !string.IsNullOrWhiteSpace(ticketDetail.DescriptionInternal) ? WebUtility.HtmlDecode(ticketDetail.DescriptionInternal) : Localization.GetString("admin.ticketapp.description.internal");
             internalLabel.Text = internalText;
             internalLayout.Children.Add(internalLabel);
 
             StackLayout externalLayout = this.FindByName<StackLayout>("stLayoutDescriptionExternal");
             externalLayout.Children.Clear();
             CustomHtmlLabel externalLabel = new CustomHtmlLabel() { MinimumHeightRequest = 40, Margin = new Thickness(0, 10, 0, 12) };
-            string externalText = !string.IsNullOrWhiteSpace(TicketDetail.DescriptionExternal) ? WebUtility.HtmlDecode(TicketDetail.DescriptionExternal) : Localization.GetString("admin.ticketapp.description.external");
+            string externalText = !string.IsNullOrWhiteSpace(ticketDetail.DescriptionExternal) ? WebUtility.HtmlDecode(ticketDetail.DescriptionExternal) : Localization.GetString("admin.ticketapp.description.external");
             externalLabel.Text = externalText;
             externalLayout.Children.Add(externalLabel);
 
             // Date and time are joined with two spaces. Missing parts leave the spaces in place.
-            StartDate.Text = TicketDetail.StartDate + "  " + TicketDetail.StartTime;
-            EndDate.Text = TicketDetail.EndDate + "  " + TicketDetail.EndTime;
+            StartDate.Text = ticketDetail.StartDate + "  " + ticketDetail.StartTime;
+            EndDate.Text = ticketDetail.EndDate + "  " + ticketDetail.EndTime;
             // Command takes an Action, so the Task returned by ExecuteRefreshCommand is not
             // awaited by the refresh layout.
             TicketListDetailView.RefreshCommand = new Command(() => ExecuteRefreshCommand());
