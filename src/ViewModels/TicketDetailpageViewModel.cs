@@ -206,7 +206,6 @@ namespace LanroTra.ViewModels
 
                     var cameraStatus = await CrossPermissions.Current.CheckPermissionStatusAsync(Permission.Camera);
                     var storageStatus = await CrossPermissions.Current.CheckPermissionStatusAsync(Permission.Photos);
-                    var isCameraAvaialable = CrossMedia.Current.IsCameraAvailable;
 
                     // A photo is taken only when both camera and photo-storage permission are
                     // granted. Missing either one asks for both in a single request.
