@@ -163,8 +163,8 @@ namespace LanroTra.ViewModels
 
                     if (cameraStatus == PermissionStatus.Granted)
                     {
-                        MediaFile files = await CrossMedia.Current.PickPhotoAsync();
-                        if (files == null) return;
+                        MediaFile file = await CrossMedia.Current.PickPhotoAsync();
+                        if (file == null) return;
                         // Gallery picks get a random GUID name ending in .jpg, whatever the real
                         // file type is. This keeps upload names unique.
                         string name = Guid.NewGuid().ToString() + ".jpg";
@@ -172,15 +172,15 @@ namespace LanroTra.ViewModels
                         new Attachments
                         {
                             AttachmentName = name,
-                            AttachmentFileLink = files.Path,
-                            AttachmentStream = files.GetStream()
+                            AttachmentFileLink = file.Path,
+                            AttachmentStream = file.GetStream()
                         });
                         this.Attachments.Add(
                           new Attachments
                           {
                               AttachmentName = name,
-                              AttachmentFileLink = files.Path,
-                              AttachmentStream = files.GetStream(),
+                              AttachmentFileLink = file.Path,
+                              AttachmentStream = file.GetStream(),
                               IsDownloadable = false,
                               IsCurrentLogin = true
                           });
