@@ -2,7 +2,6 @@ using System;
 using LanroTra.CustomStyles;
 using Xamarin.Forms;
 using Xamarin.Forms.PancakeView;
-using Xamarin.Forms.Xaml;
 
 namespace LanroTra.Views.TicketDetailPages
 {
@@ -163,7 +162,7 @@ namespace LanroTra.Views.TicketDetailPages
         }
 
         internal static string Translate(string key) =>
-            (string)((IMarkupExtension)new LanroTra.Localization.Localization { Localizationkey = key }).ProvideValue(null);
+            (string)new LanroTra.Localization.Localization { Localizationkey = key }.ProvideValue(null);
 
         /// <summary>
         /// A rounded form editor whose text is bound two-way to path on the view model.
