@@ -1154,7 +1154,7 @@ namespace LanroTra.ViewModels
         //------Command------------//
         //************************//
 
-        public Command<SelectListItem> AddWathcerCommand
+        public Command<SelectListItem> AddWatcherCommand
         {
             get
             {
@@ -1167,7 +1167,7 @@ namespace LanroTra.ViewModels
             }
         }
 
-        public Command<string> RemoveWathcerCommand
+        public Command<string> RemoveWatcherCommand
         {
             get
             {

@@ -217,7 +217,7 @@ namespace LanroTra.Views.TicketDetailPages
                 // binding context as with comments.
                 var itemButton = (SwipeItemView)sender;
                 TicketCommentpageViewModel thisbind = (this.BindingContext as TicketCommentpageViewModel);
-                thisbind.RemoveWathcerCommand.Execute(itemButton.ClassId);
+                thisbind.RemoveWatcherCommand.Execute(itemButton.ClassId);
             }
         }
 
@@ -349,7 +349,7 @@ namespace LanroTra.Views.TicketDetailPages
             txtwatcherEmployee.Text = item.label;
             SelectListItem newArtist = new SelectListItem { Text = item.label, Value = item.value.ToString() };
             TicketCommentpageViewModel thisbind = (this.BindingContext as TicketCommentpageViewModel);
-            thisbind.AddWathcerCommand.Execute(newArtist);
+            thisbind.AddWatcherCommand.Execute(newArtist);
             ctwatcherListView.IsVisible = false;
             txtwatcherEmployee.Text = string.Empty;
             txtwatcherEmployee.TextChanged += txtwatcherEmployee_TextChanged;
