@@ -1220,15 +1220,14 @@ namespace LanroTra.ViewModels
         }
 
         /// <summary>
-        /// The parameter is used as the ticket id in the query string, despite its name. Errors are
-        /// swallowed by the empty catch.
+        /// Errors are swallowed by the empty catch.
         /// </summary>
-        public async void getAllCommentEmployeeWatchers(int employeeid)
+        public async void getAllCommentEmployeeWatchers(int ticketId)
         {
             try
             {
                 var url = Application.Current.Properties["host"].ToString() + "ixteVio_api/Ticket/GetTicketCommentGenericEmployeeWatcher/?ticketId="
-                    + employeeid.ToString();
+                    + ticketId.ToString();
                 var client = new RestClient<WatcherListModel>();
                 var result1 = await client.Get(url);
                 var result = result1.Data;
@@ -1248,12 +1247,12 @@ namespace LanroTra.ViewModels
             }
         }
 
-        public async void getAllCommentContactWatchers(int contactid)
+        public async void getAllCommentContactWatchers(int ticketId)
         {
             try
             {
                 var url = Application.Current.Properties["host"].ToString() + "ixteVio_api/Ticket/GetTicketCommentGenericContactWatcher/?ticketId="
-                    + contactid.ToString();
+                    + ticketId.ToString();
                 var client = new RestClient<CompanyProductServiceList>();
                 var result1 = await client.Get(url);
                 var result = result1.Data;
