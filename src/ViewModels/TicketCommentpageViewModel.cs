@@ -592,10 +592,9 @@ namespace LanroTra.ViewModels
             {
                 return new Command<TicketComment>((TicketComment Comment) =>
                 {
-                    // index is computed but never used. The comment is removed from the list at
+                    // The comment is removed from the list at
                     // once, before the server confirms the delete, so a failed delete still leaves
                     // it hidden until the next refresh.
-                    var index = TicketCommentListCollection.IndexOf(TicketCommentListCollection.Where(x => x.Id == Comment.Id).FirstOrDefault());
                     TicketCommentListCollection.Remove(Comment);
                     removeTicketComments(Comment.Id);
                 });
