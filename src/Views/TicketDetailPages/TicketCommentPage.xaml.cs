@@ -18,7 +18,6 @@ namespace LanroTra.Views.TicketDetailPages
     public partial class TicketCommentPage : ContentPage
     {
         int ticketId;
-        RestClient<BaseModel> baseCommentresult = new RestClient<BaseModel>();
         public System.Collections.ObjectModel.ObservableCollection<TicketComment> ticketCommentList { get; set; }
         public List<LanroTra.Models.Obj> watcherEmlpoyees { get; set; }
         private CancellationTokenSource throttleCts = new CancellationTokenSource();
@@ -58,8 +57,7 @@ namespace LanroTra.Views.TicketDetailPages
 
             // This reads the parent's height during construction, before layout has run, so the
             // value is whatever the element reports at that point.
-            double cmheight = commentparentbgheight.Height;
-            commentTicketListView.HeightRequest = cmheight;
+            commentTicketListView.HeightRequest = commentparentbgheight.Height;
         }
 
         protected override void OnAppearing()
@@ -307,7 +305,7 @@ namespace LanroTra.Views.TicketDetailPages
                             int noOfItems = watcherEmlpoyees.Count;
 
                             // Each row is given 30 units, so five matches make the list 150 high.
-                            ctwatcherListView.HeightRequest = noOfItems * Convert.ToDouble(30);
+                            ctwatcherListView.HeightRequest = noOfItems * 30;
 
                             ctwatcherListView.ItemsSource = watcherEmlpoyees;
                             ctwatcherListView.IsVisible = true;
