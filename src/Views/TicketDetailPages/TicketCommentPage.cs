@@ -2,7 +2,6 @@ using ImageCircle.Forms.Plugin.Abstractions;
 using LanroTra.CustomStyles;
 using Xamarin.Forms;
 using Xamarin.Forms.PancakeView;
-using Xamarin.Forms.Xaml;
 using static LanroTra.Views.TicketDetailPages.TicketPageLayout;
 
 namespace LanroTra.Views.TicketDetailPages
@@ -801,11 +800,11 @@ namespace LanroTra.Views.TicketDetailPages
                 // not update it.
                 var publicLabel = new Label
                 {
-                    Text=(string)((IMarkupExtension)new LanroTra.Localization.Localization
+                    Text=(string)new LanroTra.Localization.Localization
                     {
                         // Shown only for comments whose MakePublic is true.
                         Localizationkey = "admin.ticketapp.comment.public"
-                    }).ProvideValue(null),
+                    }.ProvideValue(null),
                     TextColor=(Color)Application.Current.Resources["ThemeColor"],
                     VerticalOptions=LayoutOptions.Start
                 };
