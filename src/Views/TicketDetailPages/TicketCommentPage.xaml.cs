@@ -19,7 +19,7 @@ namespace LanroTra.Views.TicketDetailPages
     {
         int ticketId;
         public System.Collections.ObjectModel.ObservableCollection<TicketComment> ticketCommentList { get; set; }
-        public List<LanroTra.Models.Obj> watcherEmlpoyees { get; set; }
+        public List<LanroTra.Models.Obj> watcherEmployees { get; set; }
         private CancellationTokenSource throttleCts = new CancellationTokenSource();
         public string Html { get; set; }
         Xamarin.Forms.WebView _displayWebViewComment;
@@ -260,9 +260,9 @@ namespace LanroTra.Views.TicketDetailPages
         public async void LoadSearchData(string keyword)
         {
             RestClient<WatcherListModel> searchWatchersResult = new RestClient<WatcherListModel>();
-            var obj = await searchWatchersResult.Get(Application.Current.Properties["host"].ToString() + "ixteVio_api/Ticket/AutoCompleteEmployeeWatcher/?searchEmployeeName=" + keyword);
-            watcherEmlpoyees = obj.Data.Item.Select(x => new Obj { label = x.Label, value = int.Parse(x.Value) }).ToList();
-            this.ctwatcherListView.ItemsSource = watcherEmlpoyees;
+            var response = await searchWatchersResult.Get(Application.Current.Properties["host"].ToString() + "ixteVio_api/Ticket/AutoCompleteEmployeeWatcher/?searchEmployeeName=" + keyword);
+            watcherEmployees = response.Data.Item.Select(x => new Obj { label = x.Label, value = int.Parse(x.Value) }).ToList();
+            this.ctwatcherListView.ItemsSource = watcherEmployees;
             if (this.ctwatcherListView.IsVisible != true)
             {
                 this.ctwatcherListView.IsVisible = true;
@@ -292,22 +292,22 @@ namespace LanroTra.Views.TicketDetailPages
                     {
                         if (results.Item.Count > 0)
                         {
-                            watcherEmlpoyees = new System.Collections.Generic.List<Obj>();
+                            watcherEmployees = new System.Collections.Generic.List<Obj>();
 
                             foreach (SelectListItem single in results.Item)
                             {
                                 // int.Parse throws on a non-numeric Value; the empty catch below
                                 // then drops the whole result, leaving the list as it was.
                                 Obj item = new Obj() { label = single.Label, value = int.Parse(single.Value) };
-                                watcherEmlpoyees.Add(item);
+                                watcherEmployees.Add(item);
                             }
 
-                            int noOfItems = watcherEmlpoyees.Count;
+                            int noOfItems = watcherEmployees.Count;
 
                             // Each row is given 30 units, so five matches make the list 150 high.
                             ctwatcherListView.HeightRequest = noOfItems * 30;
 
-                            ctwatcherListView.ItemsSource = watcherEmlpoyees;
+                            ctwatcherListView.ItemsSource = watcherEmployees;
                             ctwatcherListView.IsVisible = true;
                             // Pushes the watcher section down by the list's height so the
                             // suggestions overlay no input; this margin is not reset when the list
@@ -345,9 +345,9 @@ namespace LanroTra.Views.TicketDetailPages
             // short-text branch; it is attached again at the end.
             txtwatcherEmployee.TextChanged -= new EventHandler<TextChangedEventArgs>(txtwatcherEmployee_TextChanged);
             txtwatcherEmployee.Text = item.label;
-            SelectListItem newArtist = new SelectListItem { Text = item.label, Value = item.value.ToString() };
+            SelectListItem watcher = new SelectListItem { Text = item.label, Value = item.value.ToString() };
             TicketCommentpageViewModel thisbind = (this.BindingContext as TicketCommentpageViewModel);
-            thisbind.AddWatcherCommand.Execute(newArtist);
+            thisbind.AddWatcherCommand.Execute(watcher);
             ctwatcherListView.IsVisible = false;
             txtwatcherEmployee.Text = string.Empty;
             txtwatcherEmployee.TextChanged += txtwatcherEmployee_TextChanged;
