@@ -590,13 +590,13 @@ namespace LanroTra.ViewModels
         {
             get
             {
-                return new Command<TicketComment>((TicketComment Comment) =>
+                return new Command<TicketComment>((TicketComment comment) =>
                 {
                     // The comment is removed from the list at
                     // once, before the server confirms the delete, so a failed delete still leaves
                     // it hidden until the next refresh.
-                    TicketCommentListCollection.Remove(Comment);
-                    removeTicketComments(Comment.Id);
+                    TicketCommentListCollection.Remove(comment);
+                    removeTicketComments(comment.Id);
                 });
             }
         }
