@@ -977,8 +977,8 @@ namespace LanroTra.ViewModels
                 // upload fails, nothing is posted and a message says so; the text and files stay.
                 if (attachedFiles.Count > 0)
                 {
-                    var client1 = new CommonServices();
-                    var result = await client1.UploadAttachment(attachedFiles, TicketId, "Ticket");
+                    var commonServices = new CommonServices();
+                    var result = await commonServices.UploadAttachment(attachedFiles, TicketId, "Ticket");
 
                     // Clears the pending files only after the server accepts the upload.
                     // result.Data.other holds the new attachment ids that are passed on to
@@ -999,15 +999,15 @@ namespace LanroTra.ViewModels
                         var url = Application.Current.Properties["host"].ToString() + "ixteVio_api/Ticket/InsertTicketComment/?entityId="
                             + id.ToString() + "&comment=" + Uri.EscapeDataString(comments ?? string.Empty) + "&makePublic="
                             + makePublic.ToString() + "&CommentAttachmentIds=" + result.Data.other;
-                        var result2 = await client.Get(url);
-                        var result3 = result2.Data;
-                        if (result3 != null)
+                        var commentResponse = await client.Get(url);
+                        var commentAnswer = commentResponse.Data;
+                        if (commentAnswer != null)
                         {
                             // IsBusy is cleared at the end of the method, not in each branch.
                             IsRunning = false;
                             Comment = string.Empty;
                             MakePublic = false;
-                            DependencyService.Get<Models.IMessage>().LongAlert(result3.Message);
+                            DependencyService.Get<Models.IMessage>().LongAlert(commentAnswer.Message);
                             getAllTicketComments(id);
 
                         }
@@ -1064,8 +1064,8 @@ namespace LanroTra.ViewModels
                 // their ids. A failed upload does not save the edit and says so.
                 if (attachedEditFiles.Count > 0)
                 {
-                    var client1 = new CommonServices();
-                    var result = await client1.UploadAttachment(attachedEditFiles, TicketId, "Ticket");
+                    var commonServices = new CommonServices();
+                    var result = await commonServices.UploadAttachment(attachedEditFiles, TicketId, "Ticket");
 
                     if (result.Success && result.Data.Success)
                     {
@@ -1089,13 +1089,13 @@ namespace LanroTra.ViewModels
                             + makePublic.ToString() + "&Id=" + commentId.ToString() + "&CommentAttachmentIds=" + (string.IsNullOrEmpty(EditCommentAttachmentIds) ? ""
                             : EditCommentAttachmentIds +  "|") + result.Data.other;  
                         
-                        var result2 = await client.Get(url);
-                        var result3 = result2.Data;
-                        if (result3 != null)
+                        var commentResponse = await client.Get(url);
+                        var commentAnswer = commentResponse.Data;
+                        if (commentAnswer != null)
                         {
                             EditComment = string.Empty;
                             EditMakePublic = false;
-                            DependencyService.Get<Models.IMessage>().ShortAlert(result3.Message);
+                            DependencyService.Get<Models.IMessage>().ShortAlert(commentAnswer.Message);
                             EditCommentPopUpVisible = false;
                             getAllTicketComments(id);
 
