@@ -591,7 +591,7 @@ namespace LanroTra.Views.TicketDetailPages
             internal object LoadDataTemplate()
             {
                 //Grid Comment Template
-                var commentGridView = new Grid()
+                var deleteGrid = new Grid()
                 {
                     Padding = 5,
                     BackgroundColor = (Color)Application.Current.Resources["ThemeColor"],
@@ -617,7 +617,7 @@ namespace LanroTra.Views.TicketDetailPages
                     };
                     // Column 0, row 0 of the two-row grid; the label below goes into row 1 of the
                     // same column.
-                    commentGridView.Children.Add(deleteIcon, 0, 0);
+                    deleteGrid.Children.Add(deleteIcon, 0, 0);
 
                     var deleteIconLabel = new Label
                     {
@@ -629,28 +629,28 @@ namespace LanroTra.Views.TicketDetailPages
                         VerticalOptions = LayoutOptions.Center,
                         VerticalTextAlignment = TextAlignment.Center
                     };
-                    commentGridView.Children.Add(deleteIconLabel, 0, 1);
+                    deleteGrid.Children.Add(deleteIconLabel, 0, 1);
                 }
 
                 // Delete action. It shows only when the comment's IsCurrentLogin is true, so other
                 // users' comments never expose delete.
-                var swipeItemView1 = new SwipeItemView
+                var deleteItem = new SwipeItemView
                 {
-                    Content = commentGridView,
+                    Content = deleteGrid,
                 };
                 // The handler receives the SwipeItemView as sender and can read the comment's Id
                 // from ClassId, because the item carries no command or parameter.
-                swipeItemView1.SetBinding(ClassIdProperty, "Id");
+                deleteItem.SetBinding(ClassIdProperty, "Id");
                 // Subscribed once per created cell. The handler lives on the page instance held in
                 // root, so root must be set before this template is used.
-                swipeItemView1.Invoked += root.removeComments_Button_Clicked;
+                deleteItem.Invoked += root.removeComments_Button_Clicked;
                 // Hides the action rather than disabling it; the swipe itself is also disabled by
                 // the binding on the SwipeView below.
-                swipeItemView1.SetBinding(IsVisibleProperty, "IsCurrentLogin");
+                deleteItem.SetBinding(IsVisibleProperty, "IsCurrentLogin");
 
                 // Edit action, bound the same way as delete: Id goes to ClassId for the handler,
                 // and visibility comes from IsCurrentLogin.
-                var swipeItemView2 = new SwipeItemView
+                var editItem = new SwipeItemView
                 {
                     Content = new Grid
                     {
@@ -737,9 +737,9 @@ namespace LanroTra.Views.TicketDetailPages
                 };
                 // Same Id-to-ClassId rule as delete; the edit handler finds the comment through
                 // the sender's ClassId.
-                swipeItemView2.SetBinding(ClassIdProperty, "Id");
-                swipeItemView2.Invoked += root.editCommentPopupopen_Button_Clicked;
-                swipeItemView2.SetBinding(IsVisibleProperty, "IsCurrentLogin");
+                editItem.SetBinding(ClassIdProperty, "Id");
+                editItem.Invoked += root.editCommentPopupopen_Button_Clicked;
+                editItem.SetBinding(IsVisibleProperty, "IsCurrentLogin");
 
                 //Bind avatar image
                 var avatarImage = new CircleImage
@@ -906,8 +906,8 @@ namespace LanroTra.Views.TicketDetailPages
                 swipeView.SetBinding(IsEnabledProperty, "IsCurrentLogin");
                 // Delete goes in first, then edit. The order in RightItems sets how the two panels
                 // are placed when swiped.
-                swipeView.RightItems.Add(swipeItemView1);
-                swipeView.RightItems.Add(swipeItemView2);
+                swipeView.RightItems.Add(deleteItem);
+                swipeView.RightItems.Add(editItem);
 
                 // A 2-unit theme-coloured line under each row acts as the separator, placed
                 // outside the SwipeView so it stays still while the row is swiped.
