@@ -285,7 +285,7 @@ namespace LanroTra.Views
             // Localization is a XAML markup extension used here from code; ProvideValue gets a
             // null service provider, so this only works while the extension ignores it and returns
             // the translated string.
-            return (string)((IMarkupExtension)extension).ProvideValue(null);
+            return (string)extension.ProvideValue(null);
         }
 
         /// <summary>

@@ -296,7 +296,7 @@ namespace LanroTra.Views
             var extension = new global::LanroTra.Localization.Localization { Localizationkey = key };
             // Calls the localization markup extension directly, outside XAML, so no service
             // provider is passed.
-            return (string)((IMarkupExtension)extension).ProvideValue(null);
+            return (string)extension.ProvideValue(null);
         }
 
         private static StackLayout CreateTitle(int row, string key)

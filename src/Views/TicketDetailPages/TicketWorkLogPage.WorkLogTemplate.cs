@@ -194,7 +194,7 @@ namespace LanroTra.Views.TicketDetailPages
                 FontSize = 12,
                 HorizontalOptions = LayoutOptions.EndAndExpand,
                 HorizontalTextAlignment = TextAlignment.Center,
-                Text = (string)((IMarkupExtension)hoursExtension).ProvideValue(null),
+                Text = (string)hoursExtension.ProvideValue(null),
                 TextColor = Color.Black,
                 VerticalOptions = LayoutOptions.End,
                 VerticalTextAlignment = TextAlignment.Center
