@@ -105,7 +105,7 @@ namespace LanroTra.Views
                     // A decimal comma becomes a decimal point, so "1,5" is sent as "1.5". Writing the
                     // result back into the same entry raises this handler again with that text.
                     var text = e.NewTextValue.Replace(",", ".");
-                    var value = Convert.ToDecimal(text);
+                    Convert.ToDecimal(text);
                     postponedTimeInput.Text = text;
                     postponedworklogvalidationlabel.IsVisible = false;
                     IsValid = true;

@@ -146,11 +146,11 @@ namespace LanroTra.Views
                     // A decimal comma becomes a decimal point, so "1,5" is sent as "1.5". Writing
                     // the text back raises this handler again, which then finds no comma to
                     // replace.
-                    var result = e.NewTextValue.Replace(",", ".");
+                    var text = e.NewTextValue.Replace(",", ".");
                     // The parsed value is unused; the conversion only serves to throw on
                     // non-numeric input and reach the catch below.
-                    decimal convertedDecimalValue = Convert.ToDecimal(result);
-                    resolveTimeInput.Text = result;
+                    Convert.ToDecimal(text);
+                    resolveTimeInput.Text = text;
                     resolveworklogvalidationlabel.IsVisible = false;
                     IsValid = true;
                 }

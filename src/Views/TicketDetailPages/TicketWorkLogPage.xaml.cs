@@ -208,12 +208,12 @@ namespace LanroTra.Views.TicketDetailPages
             {
                 if (!string.IsNullOrEmpty(e.NewTextValue))
                 {
-                    string name = e.NewTextValue.Replace(",", ".");
+                    string text = e.NewTextValue.Replace(",", ".");
                     // Parsing is used only to throw on non-numeric input; the value itself is
                     // discarded. Text such as "abc" lands in the catch and marks the field
                     // invalid.
-                    decimal parsed = Convert.ToDecimal(name);
-                    worklogTimeInput.Text = name;
+                    Convert.ToDecimal(text);
+                    worklogTimeInput.Text = text;
                     worklogbottomline.BackgroundColor = (Color)Application.Current.Resources["ThemeColor"];
                     worklogvalidationlabel.IsVisible = false;
                     IsValid = true;
@@ -250,9 +250,9 @@ namespace LanroTra.Views.TicketDetailPages
             {
                 if (!string.IsNullOrEmpty(e.NewTextValue))
                 {
-                    string name = e.NewTextValue.Replace(",", ".");
-                    decimal parsed = Convert.ToDecimal(name);
-                    worklogTimePopupInput.Text = name;
+                    string text = e.NewTextValue.Replace(",", ".");
+                    Convert.ToDecimal(text);
+                    worklogTimePopupInput.Text = text;
                     worklogpopupvalidationlabel.IsVisible = false;
                     IsValid = true;
                 }
