@@ -47,18 +47,18 @@ namespace LanroTra.Views
                 var comment = Uri.EscapeDataString(postponedCommentEditor.Text);
                 var makepublic = postponedmakePublicCheckbox.Checked;
                 var CreationDate = postponedWorklogDateInput.Date.ToString("dd-MM-yyyy");
-                var CreationTime = postponedTimeInput.Text;
+                var InputTime = postponedTimeInput.Text;
                 var description = Uri.EscapeDataString(worklogDescInput.Text ?? string.Empty);
                 // The postponed date and time are joined by a space, for example "25-12-2024
                 // 9:5:0". The "host" property is read without a check, so it must be set before
                 // this page is used.
-                var postUri = Application.Current.Properties["host"].ToString() + "ixteVio_api/Ticket/PostponedWorklogComment/?ticketId=" + ticketId.ToString() + "&date=" + CreationDate + "&inputTime=" + CreationTime + "&postponedDateTime=" + PostponedDate + " " + PostponedTime + "&comment=" + comment + "&makePublic=" + makepublic + "&workLogDesc=" + description;
-                var Con = new RestClient<BaseModel>();
-                var response = await Con.Get(postUri);
-                var id = response.Data;
-                if (id != null && id.Success == true)
+                var postUri = Application.Current.Properties["host"].ToString() + "ixteVio_api/Ticket/PostponedWorklogComment/?ticketId=" + ticketId.ToString() + "&date=" + CreationDate + "&inputTime=" + InputTime + "&postponedDateTime=" + PostponedDate + " " + PostponedTime + "&comment=" + comment + "&makePublic=" + makepublic + "&workLogDesc=" + description;
+                var restClient = new RestClient<BaseModel>();
+                var response = await restClient.Get(postUri);
+                var data = response.Data;
+                if (data != null && data.Success == true)
                 {
-                    DependencyService.Get<IMessage>().LongAlert(id.Message);
+                    DependencyService.Get<IMessage>().LongAlert(data.Message);
                     // Replaces the whole main page instead of popping it, so the user cannot
                     // navigate back to this ticket form.
                     Application.Current.MainPage = new MainPage()

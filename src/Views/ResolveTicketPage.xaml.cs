@@ -69,7 +69,7 @@ namespace LanroTra.Views
                     var description = resolveDescInput.Text;
                     var workdate = resolveDateInput.Date.ToString("dd-MM-yyyy");
                     var workhours = resolveTimeInput.Text;
-                    var checkboxvaluetype = resolvemakePublicCheckbox.Checked;
+                    var publiccomment = resolvemakePublicCheckbox.Checked;
                     // Submission needs either typed hours or at least one existing work log; with
                     // neither, the worklog-required alert is shown and nothing is sent. The
                     // null-conditional keeps this false while the work log list has not loaded
@@ -81,17 +81,17 @@ namespace LanroTra.Views
                         // escape call always gets a value. The date is formatted day-first, for
                         // example 5 March 2024 becomes 05-03-2024, and the bool is sent as "True"
                         // or "False".
-                        string WorkLogUrl = Application.Current.Properties["host"].ToString() + "iVision_api/Ticket/TicketResolved/?ticketId=" + ticketId + "&solution=" + Uri.EscapeDataString(solution) + "&workLogDate=" + workdate + "&workLogHour=" + Uri.EscapeDataString(workhours ?? string.Empty) + "&workLogDesc=" + Uri.EscapeDataString(description ?? string.Empty) + "&publicComment=" + checkboxvaluetype + "&extraComment=" + Uri.EscapeDataString(extracomment ?? string.Empty);
+                        string TicketResolvedUrl = Application.Current.Properties["host"].ToString() + "iVision_api/Ticket/TicketResolved/?ticketId=" + ticketId + "&solution=" + Uri.EscapeDataString(solution) + "&workLogDate=" + workdate + "&workLogHour=" + Uri.EscapeDataString(workhours ?? string.Empty) + "&workLogDesc=" + Uri.EscapeDataString(description ?? string.Empty) + "&publicComment=" + publiccomment + "&extraComment=" + Uri.EscapeDataString(extracomment ?? string.Empty);
                         var request = new RestClient<BaseModel>();
-                        ResultWrapper<BaseModel> result = await request.Get(WorkLogUrl);
-                        var restClientsubmitorder = result.Data;
+                        ResultWrapper<BaseModel> result = await request.Get(TicketResolvedUrl);
+                        var resolveAnswer = result.Data;
 
                         // A null payload means the call failed, so the user stays on the page with
                         // a server error. On success the whole main page is replaced by a fresh
                         // home page rather than popping this page.
-                        if (restClientsubmitorder != null)
+                        if (resolveAnswer != null)
                         {
-                            DependencyService.Get<IMessage>().LongAlert(restClientsubmitorder.Message);
+                            DependencyService.Get<IMessage>().LongAlert(resolveAnswer.Message);
                             Xamarin.Forms.Application.Current.MainPage = new MainPage { Detail = new NavigationPage(new HomePage()) };
                         }
                         else
@@ -121,13 +121,13 @@ namespace LanroTra.Views
 
             string TicketWorkLogListUrl = Application.Current.Properties["host"].ToString() + "iVision_api/Ticket/WorkLogGridList/?id=" + id;
             ResultWrapper<TicketWorkLogModel> result = await request.Get(TicketWorkLogListUrl);
-            var restClientTicketDetail = result.Data;
+            var workLogAnswer = result.Data;
 
-            if (restClientTicketDetail != null)
+            if (workLogAnswer != null)
             {
                 // The collection is assigned before it becomes the list's ItemsSource, so the
                 // button checks that read its Count see the loaded logs.
-                TicketWorkListCollection = new ObservableCollection<WorkLogs>(restClientTicketDetail.Data);
+                TicketWorkListCollection = new ObservableCollection<WorkLogs>(workLogAnswer.Data);
                 resolveWorkLogListView.ItemsSource = TicketWorkListCollection;
             }
             else
@@ -166,11 +166,11 @@ namespace LanroTra.Views
                 IsValid = false;
             }
             var timeText = this.resolveTimeInput.Text;
-            var workLogText = this.resolveSolutionEditor.Text;
+            var solutionText = this.resolveSolutionEditor.Text;
             // && binds tighter than ||, so any existing work log highlights the button even with
             // no solution text. The test matches the one in resolveSolutionEditor_TextChanged and
             // the two should stay in step.
-            if (!string.IsNullOrEmpty(workLogText) && !string.IsNullOrEmpty(timeText) || TicketWorkListCollection?.Count > 0)
+            if (!string.IsNullOrEmpty(solutionText) && !string.IsNullOrEmpty(timeText) || TicketWorkListCollection?.Count > 0)
             {
                 resolveticketButton.BackgroundColor = (Color)App.Current.Resources["ThemeColor"];
                 resolveticketButton.TextColor = Color.White;
@@ -185,8 +185,8 @@ namespace LanroTra.Views
         private void resolveSolutionEditor_TextChanged(object sender, TextChangedEventArgs e)
         {
             var timeText = this.resolveTimeInput.Text;
-            var workLogText = this.resolveSolutionEditor.Text;
-            if (!string.IsNullOrEmpty(workLogText) && !string.IsNullOrEmpty(timeText) || TicketWorkListCollection?.Count > 0)
+            var solutionText = this.resolveSolutionEditor.Text;
+            if (!string.IsNullOrEmpty(solutionText) && !string.IsNullOrEmpty(timeText) || TicketWorkListCollection?.Count > 0)
             {
                 resolveticketButton.BackgroundColor = (Color)App.Current.Resources["ThemeColor"];
                 resolveticketButton.TextColor = Color.White;

@@ -28,8 +28,8 @@ namespace LanroTra.Views {
                 // indexer throws or the path runs together.
                 string url = Application.Current.Properties["host"].ToString() + "iVision_api/Ticket/TicketWaitingForCustomer/?ticketId="
                     + ticketId.ToString() + "&comment=" + Uri.EscapeDataString(comment) + "&publicComment=" + publiccomment.ToString();
-                var TaskData = new Services.RestClient<BaseModel>();
-                var Result = await TaskData.Get(url);
+                var restClient = new Services.RestClient<BaseModel>();
+                var Result = await restClient.Get(url);
                 var Data = Result.Data;
                 // A failed call leaves Result.Data null; it gets the server error toast below.
                 if (Data != null && Data.Success) {

@@ -65,8 +65,8 @@ namespace LanroTra.Views.TicketDetailPages
 
         public void DeselectItem(object sender, EventArgs e)
         {
-            var swipe = sender as ListView;
-            swipe.SelectedItem = null;
+            var listView = sender as ListView;
+            listView.SelectedItem = null;
         }
 
         private void addWorkLog_Button_Clicked(object sender, EventArgs e)
@@ -108,24 +108,24 @@ namespace LanroTra.Views.TicketDetailPages
         private void editWorklogPopupopen_Button_Clicked(object sender, EventArgs e)
         {
             var swipe = sender as SwipeItemView;
-            var detaults = swipe.BindingContext as WorkLogs;
-            if (detaults.CanEditWorkLog)
+            var workLog = swipe.BindingContext as WorkLogs;
+            if (workLog.CanEditWorkLog)
             {
-            var vms = BindingContext as TicketWorklogPageViewModel;
-            vms.EditWorkLogId = detaults.Id;
-            var orgDate = detaults.DisplayDate;
+            var vm = BindingContext as TicketWorklogPageViewModel;
+            vm.EditWorkLogId = workLog.Id;
+            var orgDate = workLog.DisplayDate;
             // WorklogDate is parsed with the current thread culture, which uses nl-NL date formats
             // after SetTelerikCulture. A string that does not match throws out of this handler.
             // With an empty date, the popup keeps whatever date the picker last showed.
-            if (!string.IsNullOrEmpty(detaults.WorklogDate))
+            if (!string.IsNullOrEmpty(workLog.WorklogDate))
             {
-                worklogDatePopupInput.Date = DateTime.Parse(detaults.WorklogDate);
-                worklogDatePopupInput.NullableDate = DateTime.Parse(detaults.WorklogDate);
-                vms.EditWorklogDateInput = detaults.DisplayDate;
+                worklogDatePopupInput.Date = DateTime.Parse(workLog.WorklogDate);
+                worklogDatePopupInput.NullableDate = DateTime.Parse(workLog.WorklogDate);
+                vm.EditWorklogDateInput = workLog.DisplayDate;
             }
-            vms.EditWorklogTimeInput = detaults.InputTime;
-            vms.EditDescription = detaults.Description;
-            vms.EditWorkLogsPopUpVisible = true;
+            vm.EditWorklogTimeInput = workLog.InputTime;
+            vm.EditDescription = workLog.Description;
+            vm.EditWorkLogsPopUpVisible = true;
             }
             else
             {
@@ -135,16 +135,16 @@ namespace LanroTra.Views.TicketDetailPages
 
         private void editWorklog_Unfocused(object sender, FocusEventArgs e)
         {
-            var vms = BindingContext as TicketWorklogPageViewModel;
+            var vm = BindingContext as TicketWorklogPageViewModel;
             // Stores the picked date in day/month/year form, independent of culture, so the view
             // model always receives the same layout.
-            vms.EditWorklogDateInput = worklogDatePopupInput.Date.ToString("dd/MM/yyyy");
+            vm.EditWorklogDateInput = worklogDatePopupInput.Date.ToString("dd/MM/yyyy");
         }
 
         private void editWorkLogPopupClose_Button_Clicked(object sender, EventArgs e)
         {
-            var vms = BindingContext as TicketWorklogPageViewModel;
-            vms.EditWorkLogsPopUpVisible = false;
+            var vm = BindingContext as TicketWorklogPageViewModel;
+            vm.EditWorkLogsPopUpVisible = false;
         }
 
         /// <summary>
