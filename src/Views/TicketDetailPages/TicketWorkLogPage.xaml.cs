@@ -113,7 +113,6 @@ namespace LanroTra.Views.TicketDetailPages
             {
             var vm = BindingContext as TicketWorklogPageViewModel;
             vm.EditWorkLogId = workLog.Id;
-            var orgDate = workLog.DisplayDate;
             // WorklogDate is parsed with the current thread culture, which uses nl-NL date formats
             // after SetTelerikCulture. A string that does not match throws out of this handler.
             // With an empty date, the popup keeps whatever date the picker last showed.
