@@ -34,14 +34,14 @@ namespace LanroTra.Views.TicketDetailPages
             if (!string.IsNullOrEmpty(worklogTimeInput.Text) && !string.IsNullOrEmpty(worklogDescInput.Text))
             {
                 AddWorklogBTN.IsEnabled = true;
-                AddWorklogBTN.TextColor = Color.FromHex("#fff");
+                AddWorklogBTN.TextColor = Color.White;
                 AddWorklogBTN.FontAttributes = FontAttributes.None; ;
-                AddWorklogBTN.BackgroundColor = Color.FromHex("#BD1721");
+                AddWorklogBTN.BackgroundColor = (Color)Application.Current.Resources["ThemeColor"];
             }
             else
             {
                 AddWorklogBTN.IsEnabled = false;
-                AddWorklogBTN.TextColor = Color.FromHex("#BD1721");
+                AddWorklogBTN.TextColor = (Color)Application.Current.Resources["ThemeColor"];
                 AddWorklogBTN.FontAttributes = FontAttributes.Bold;
                 AddWorklogBTN.BackgroundColor = Color.White;
             }
@@ -230,14 +230,14 @@ namespace LanroTra.Views.TicketDetailPages
             if (!string.IsNullOrEmpty(worklogTimeInput.Text) && !string.IsNullOrEmpty(worklogDescInput.Text))
             {
                 AddWorklogBTN.IsEnabled = true;
-                AddWorklogBTN.TextColor = Color.FromHex("#fff");
+                AddWorklogBTN.TextColor = Color.White;
                 AddWorklogBTN.FontAttributes = FontAttributes.None; ;
-                AddWorklogBTN.BackgroundColor = Color.FromHex("#BD1721");
+                AddWorklogBTN.BackgroundColor = (Color)Application.Current.Resources["ThemeColor"];
             }
             else
             {
                 AddWorklogBTN.IsEnabled = false;
-                AddWorklogBTN.TextColor = Color.FromHex("#BD1721");
+                AddWorklogBTN.TextColor = (Color)Application.Current.Resources["ThemeColor"];
                 AddWorklogBTN.FontAttributes = FontAttributes.Bold;
                 AddWorklogBTN.BackgroundColor = Color.White;
             }
@@ -287,14 +287,14 @@ namespace LanroTra.Views.TicketDetailPages
             if (!string.IsNullOrEmpty(worklogTimeInput.Text) && !string.IsNullOrEmpty(worklogDescInput.Text))
             {
                 AddWorklogBTN.IsEnabled = true;
-                AddWorklogBTN.TextColor = Color.FromHex("#fff");
+                AddWorklogBTN.TextColor = Color.White;
                 AddWorklogBTN.FontAttributes = FontAttributes.None; ;
-                AddWorklogBTN.BackgroundColor = Color.FromHex("#BD1721");
+                AddWorklogBTN.BackgroundColor = (Color)Application.Current.Resources["ThemeColor"];
             }
             else
             {
                 AddWorklogBTN.IsEnabled = false;
-                AddWorklogBTN.TextColor = Color.FromHex("#BD1721");
+                AddWorklogBTN.TextColor = (Color)Application.Current.Resources["ThemeColor"];
                 AddWorklogBTN.FontAttributes = FontAttributes.Bold;
                 AddWorklogBTN.BackgroundColor = Color.White;
             }
