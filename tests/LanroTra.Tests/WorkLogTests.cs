@@ -1,4 +1,4 @@
-// Work log, resolve, postpone and waiting for customer (issue 8): the work log tab lists, adds, edits
+// Work log, resolve, postpone and waiting for customer: the work log tab lists, adds, edits
 // and deletes a ticket's work logs; the status pages resolve, postpone or park a ticket on the server.
 // Tickets changed here: work logs of TK1001 (own ones only), TK1010 resolved, TK1006 postponed,
 // TK1008 waiting for the customer.
