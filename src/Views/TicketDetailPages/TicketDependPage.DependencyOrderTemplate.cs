@@ -154,7 +154,7 @@ namespace LanroTra.Views.TicketDetailPages
                 // stay hidden along with the grid when there are no items.
                 lineItemsList.Header = headerGrid;
 
-                var itemCell = new cp();
+                var itemTemplateLoader = new OrderLineItemTemplate();
                 // The nested item template gets this template's ancestors in front of the
                 // inherited chain. Indexes 0 to 5 hold the new template, list, items grid, content
                 // grid, frame and cell, and the inherited values follow from index 6 on. With 8
@@ -167,9 +167,9 @@ namespace LanroTra.Views.TicketDetailPages
                 itemParents[3] = contentGrid;
                 itemParents[4] = frame;
                 itemParents[5] = cell;
-                itemCell.parentValues = itemParents;
-                itemCell.root = root;
-                ((Xamarin.Forms.Internals.IDataTemplate)itemTemplate).LoadTemplate = new Func<object>(itemCell.LoadDataTemplate);
+                itemTemplateLoader.parentValues = itemParents;
+                itemTemplateLoader.root = root;
+                ((Xamarin.Forms.Internals.IDataTemplate)itemTemplate).LoadTemplate = new Func<object>(itemTemplateLoader.LoadDataTemplate);
                 lineItemsList.ItemTemplate = itemTemplate;
 
                 lineItemsGrid.Children.Add(lineItemsList);

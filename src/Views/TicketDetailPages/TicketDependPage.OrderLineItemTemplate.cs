@@ -13,7 +13,7 @@ namespace LanroTra.Views.TicketDetailPages
         /// <summary>
         /// The order-line row of an order card's nested list (DependencyOrderTemplate).
         /// </summary>
-        private sealed class cp
+        private sealed class OrderLineItemTemplate
         {
             internal object[] parentValues;
             internal TicketDependPage root;
