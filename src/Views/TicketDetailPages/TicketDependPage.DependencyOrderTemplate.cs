@@ -155,20 +155,6 @@ namespace LanroTra.Views.TicketDetailPages
                 lineItemsList.Header = headerGrid;
 
                 var itemTemplateLoader = new OrderLineItemTemplate();
-                // The nested item template gets this template's ancestors in front of the
-                // inherited chain. Indexes 0 to 5 hold the new template, list, items grid, content
-                // grid, frame and cell, and the inherited values follow from index 6 on. With 8
-                // inherited values the array has 14 slots.
-                var itemParents = new object[parentValues.Length + 6];
-                Array.Copy(parentValues, 0, itemParents, 6, parentValues.Length);
-                itemParents[0] = itemTemplate;
-                itemParents[1] = lineItemsList;
-                itemParents[2] = lineItemsGrid;
-                itemParents[3] = contentGrid;
-                itemParents[4] = frame;
-                itemParents[5] = cell;
-                itemTemplateLoader.parentValues = itemParents;
-                itemTemplateLoader.root = root;
                 ((Xamarin.Forms.Internals.IDataTemplate)itemTemplate).LoadTemplate = new Func<object>(itemTemplateLoader.LoadDataTemplate);
                 lineItemsList.ItemTemplate = itemTemplate;
 

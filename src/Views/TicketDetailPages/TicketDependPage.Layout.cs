@@ -329,7 +329,7 @@ namespace LanroTra.Views.TicketDetailPages
                 SeparatorVisibility = SeparatorVisibility.None,
                 VerticalOptions = LayoutOptions.FillAndExpand
             };
-            var mappingTemplateLoader = new DependencyMappingTemplate { root = this };
+            var mappingTemplateLoader = new DependencyMappingTemplate();
             var mappingTemplate = new DataTemplate(mappingTemplateLoader.LoadDataTemplate);
             mappingTemplateLoader.parentValues = new object[] { mappingTemplate, TicketDependencyMappingListView, TDMLV, listsGrid, TicketDependencyPullToRefresh, contentGrid, rootGrid, this };
             TicketDependencyMappingListView.ItemTemplate = mappingTemplate;
@@ -361,7 +361,6 @@ namespace LanroTra.Views.TicketDetailPages
             };
             var orderTemplateLoader = new DependencyOrderTemplate { root = this };
             var orderTemplate = new DataTemplate(orderTemplateLoader.LoadDataTemplate);
-            orderTemplateLoader.parentValues = new object[] { orderTemplate, TicketDependencyOrderListView, TDOLV, listsGrid, TicketDependencyPullToRefresh, contentGrid, rootGrid, this };
             TicketDependencyOrderListView.ItemTemplate = orderTemplate;
             TDOLV.Children.Add(TicketDependencyOrderListView);
             noresultfoundDOV = new Label

@@ -15,9 +15,6 @@ namespace LanroTra.Views.TicketDetailPages
         /// </summary>
         private sealed class OrderLineItemTemplate
         {
-            internal object[] parentValues;
-            internal TicketDependPage root;
-
             // The template builds a fresh cell for each row; nothing in it may be shared between
             // rows.
             internal object LoadDataTemplate()

@@ -11,7 +11,6 @@ namespace LanroTra.Views.TicketDetailPages
         private sealed partial class DependencyMappingTemplate
         {
             internal object[] parentValues;
-            internal global::LanroTra.Views.TicketDetailPages.TicketDependPage root;
     	/// <summary>
     	/// Builds one fresh card cell per call, so rows never share view instances. Bindings use
     	/// each row's own binding context.
@@ -117,7 +116,6 @@ namespace LanroTra.Views.TicketDetailPages
         }
         private sealed partial class DependencyOrderTemplate
         {
-            internal object[] parentValues;
             internal global::LanroTra.Views.TicketDetailPages.TicketDependPage root;
             public DependencyOrderTemplate() {}
         }
