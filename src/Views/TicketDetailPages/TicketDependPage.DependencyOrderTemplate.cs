@@ -174,8 +174,7 @@ namespace LanroTra.Views.TicketDetailPages
             private object FindResource(string key)
             {
                 object value;
-                var page = root as VisualElement;
-                if (page != null && page.Resources != null && page.Resources.TryGetValue(key, out value))
+                if (root != null && root.Resources != null && root.Resources.TryGetValue(key, out value))
                     return value;
                 // The success flag is ignored because value is null whenever the lookup fails.
                 Application.Current.Resources.TryGetValue(key, out value);
@@ -192,7 +191,7 @@ namespace LanroTra.Views.TicketDetailPages
                 localization.Localizationkey = key;
                 // A null service provider is passed, so this relies on the extension not needing
                 // one.
-                return (string)((IMarkupExtension)localization).ProvideValue(null);
+                return (string)localization.ProvideValue(null);
             }
         }
     }

@@ -274,7 +274,7 @@ namespace LanroTra.Views.TicketDetailPages
                 HeightRequest = 40,
                 HorizontalOptions = LayoutOptions.Fill,
                 MinimumHeightRequest = 40,
-                Text = (string)((IMarkupExtension)new LanroTra.Localization.Localization { Localizationkey = "admin.ticketapp.ticketdependacy" }).ProvideValue(null),
+                Text = (string)new LanroTra.Localization.Localization { Localizationkey = "admin.ticketapp.ticketdependacy" }.ProvideValue(null),
                 TextColor = themeColor,
                 VerticalOptions = LayoutOptions.Start
             };
@@ -291,7 +291,7 @@ namespace LanroTra.Views.TicketDetailPages
                 HeightRequest = 40,
                 HorizontalOptions = LayoutOptions.Fill,
                 MinimumHeightRequest = 40,
-                Text = (string)((IMarkupExtension)new LanroTra.Localization.Localization { Localizationkey = "admin.ticketapp.orderdependacy" }).ProvideValue(null),
+                Text = (string)new LanroTra.Localization.Localization { Localizationkey = "admin.ticketapp.orderdependacy" }.ProvideValue(null),
                 TextColor = Color.White,
                 VerticalOptions = LayoutOptions.Start
             };
