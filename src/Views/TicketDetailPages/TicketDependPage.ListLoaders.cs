@@ -49,7 +49,6 @@ namespace LanroTra.Views.TicketDetailPages
 				{
 					TicketDependencyOrderListView.IsVisible = true;
 					noresultfoundDOV.IsVisible = false;
-					TicketDependingOrder = new List<Dependency>();
 					TicketDependingOrder = model.Data;
 					TicketDependencyOrderListView.ItemsSource = TicketDependingOrder;
 				}
@@ -85,7 +84,6 @@ namespace LanroTra.Views.TicketDetailPages
 				{
 					TicketDependencyMappingListView.IsVisible = true;
 					noresultfoundDMV.IsVisible = false;
-					TicketDependencyMapping = new List<Dependency>();
 					TicketDependencyMapping = model.Data;
 					TicketDependencyMappingListView.ItemsSource = TicketDependencyMapping;
 				}
