@@ -20,7 +20,7 @@ namespace LanroTra.Views.TicketDetailPages
             internal object LoadDataTemplate()
             {
                 Grid grid = new Grid();
-                grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
+                grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
                 // The name column takes the remaining width, while the quantity column is only as
                 // wide as its text.
                 grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
