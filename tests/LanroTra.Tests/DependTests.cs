@@ -1,4 +1,4 @@
-// The dependencies of a ticket (issue 9): the dependency tab lists the orders depending on the ticket
+// The dependencies of a ticket: the dependency tab lists the orders depending on the ticket
 // with their lines and the tickets mapped to it, through the app's pages on the phone against the server.
 using System;
 using System.IO;
