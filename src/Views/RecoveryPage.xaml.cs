@@ -14,7 +14,7 @@ namespace LanroTra.Views {
 			if(!string.IsNullOrEmpty(username.Text) && !string.IsNullOrEmpty(userpassword.Text)){
                 Recoverybtn.IsEnabled = true;
 				Recoverybtn.BackgroundColor = Color.Transparent;
-				Recoverybtn.TextColor = Color.FromHex("#fff");
+				Recoverybtn.TextColor = Color.White;
             }else{
                 Recoverybtn.IsEnabled = false;
 				Recoverybtn.BackgroundColor = Color.LightGray;
@@ -40,7 +40,7 @@ namespace LanroTra.Views {
             if(!string.IsNullOrEmpty(username.Text) && !string.IsNullOrEmpty(userpassword.Text)){
                 Recoverybtn.IsEnabled = true;
 				Recoverybtn.BackgroundColor = Color.Transparent;
-				Recoverybtn.TextColor = Color.FromHex("#fff");
+				Recoverybtn.TextColor = Color.White;
             }else{
                 Recoverybtn.IsEnabled = false;
 				Recoverybtn.BackgroundColor = Color.LightGray;

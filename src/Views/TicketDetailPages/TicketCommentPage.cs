@@ -291,7 +291,7 @@ namespace LanroTra.Views.TicketDetailPages
                 container.Children.Add(separator);
 
                 CustomViewCell cell = new CustomViewCell();
-                cell.SetValue(CustomViewCell.SelectedItemBackgroundColorProperty, Color.FromHex("#D3D3D3"));
+                cell.SetValue(CustomViewCell.SelectedItemBackgroundColorProperty, Color.LightGray);
                 cell.View = container;
                 return cell;
             });

@@ -44,13 +44,13 @@ namespace LanroTra.Views.TicketDetailPages
             if (!string.IsNullOrEmpty(commentsEditor.Text))
             {
                 AddCommentBTN.IsEnabled = true;
-                AddCommentBTN.TextColor = Xamarin.Forms.Color.FromHex("#fff");
-                AddCommentBTN.BackgroundColor = Xamarin.Forms.Color.FromHex("#BD1721");
+                AddCommentBTN.TextColor = Xamarin.Forms.Color.White;
+                AddCommentBTN.BackgroundColor = (Xamarin.Forms.Color)Application.Current.Resources["ThemeColor"];
             }
             else
             {
                 AddCommentBTN.IsEnabled = false;
-                AddCommentBTN.TextColor = Xamarin.Forms.Color.FromHex("#BD1721");
+                AddCommentBTN.TextColor = (Xamarin.Forms.Color)Application.Current.Resources["ThemeColor"];
                 AddCommentBTN.BackgroundColor = Xamarin.Forms.Color.White;
             }
             TicketCommentListView.RefreshCommand = new Command(async () => { await pullToRefresh_Refreshing(); });
@@ -184,13 +184,13 @@ namespace LanroTra.Views.TicketDetailPages
             if (!string.IsNullOrEmpty(commentsEditor.Text))
             {
                 AddCommentBTN.IsEnabled = true;
-                AddCommentBTN.TextColor = Xamarin.Forms.Color.FromHex("#fff");
-                AddCommentBTN.BackgroundColor = Xamarin.Forms.Color.FromHex("#BD1721");
+                AddCommentBTN.TextColor = Xamarin.Forms.Color.White;
+                AddCommentBTN.BackgroundColor = (Xamarin.Forms.Color)Application.Current.Resources["ThemeColor"];
             }
             else
             {
                 AddCommentBTN.IsEnabled = false;
-                AddCommentBTN.TextColor = Xamarin.Forms.Color.FromHex("#BD1721");
+                AddCommentBTN.TextColor = (Xamarin.Forms.Color)Application.Current.Resources["ThemeColor"];
                 AddCommentBTN.BackgroundColor = Xamarin.Forms.Color.White;
             }
         }
