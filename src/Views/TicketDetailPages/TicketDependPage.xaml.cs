@@ -14,7 +14,7 @@ namespace LanroTra.Views.TicketDetailPages
     public partial class TicketDependPage : ContentPage
     {
         int ticketId;
-        bool TicketType;
+        bool ShowsDependingOrders;
         TicketDetailModel TicketDetailModel;
         public List<Dependency> TicketDependencyMapping { get; set; }
         public List<Dependency> TicketDependingOrder { get; set; }
@@ -31,8 +31,8 @@ namespace LanroTra.Views.TicketDetailPages
                 TitleLabel.Text = Localization.Localization.GetString("admin.ticketapp.ticketdetailtittle") + " | " + TicketDetail.UniqueNumber;
                 ticketId = TicketDetail.Id;
                 worklogbtn.IsVisible = TicketDetail.ManageWorkLog;
-                // The refresh command is assigned in code and dispatches on TicketType when the
-                // user pulls down.
+                // The refresh command is assigned in code and dispatches on ShowsDependingOrders
+                // when the user pulls down.
                 TicketDependencyPullToRefresh.RefreshCommand = new Command(async () => await ExecuteRefreshCommand());
             }
             catch (Exception)
@@ -44,7 +44,7 @@ namespace LanroTra.Views.TicketDetailPages
         {
             // OnAppearing runs again each time this page comes back into view, so both the flag
             // and the depending-order list are reset then.
-            TicketType = true;
+            ShowsDependingOrders = true;
             await GetAllTicketDependingOrderList(ticketId);
         }
         private async Task GetAllTicketDependingOrderList(int id)
@@ -63,7 +63,7 @@ namespace LanroTra.Views.TicketDetailPages
         }
         private async void DependencyMappingticketsbtn_Clicked(object sender, EventArgs e)
         {
-            TicketType = false;
+            ShowsDependingOrders = false;
             // Visibility is switched before the await so the chosen tab shows at once while its
             // data loads.
             TDOLV.IsVisible = false;
@@ -76,7 +76,7 @@ namespace LanroTra.Views.TicketDetailPages
         }
         private async void DependencyOrderticketsbtn_Clicked(object sender, EventArgs e)
         {
-            TicketType = true;
+            ShowsDependingOrders = true;
             TDMLV.IsVisible = false;
             TDOLV.IsVisible = true;
             DependencyMappingticketsbtn.BackgroundColor = Color.White;
@@ -89,9 +89,9 @@ namespace LanroTra.Views.TicketDetailPages
         private async Task ExecuteRefreshCommand()
         {
 
-            // TicketType picks which list a pull-to-refresh reloads: true reloads the
+            // ShowsDependingOrders picks which list a pull-to-refresh reloads: true reloads the
             // depending-order list, false the dependency-mapping list.
-            if (TicketType)
+            if (ShowsDependingOrders)
             {
                 await GetAllTicketDependingOrderList(ticketId);
             }
