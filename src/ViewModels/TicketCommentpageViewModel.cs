@@ -592,9 +592,8 @@ namespace LanroTra.ViewModels
             {
                 return new Command<TicketComment>((TicketComment comment) =>
                 {
-                    // The comment is removed from the list at
-                    // once, before the server confirms the delete, so a failed delete still leaves
-                    // it hidden until the next refresh.
+                    // The comment is removed from the list at once, before the server confirms the
+                    // delete, so a failed delete still leaves it hidden until the next refresh.
                     TicketCommentListCollection.Remove(comment);
                     removeTicketComments(comment.Id);
                 });
