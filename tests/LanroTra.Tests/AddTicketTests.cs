@@ -1,4 +1,4 @@
-// Adding a ticket (issue 5): the plus icon on the home page opens AddTicketPage, a typed company is
+// Adding a ticket: the plus icon on the home page opens AddTicketPage, a typed company is
 // searched and chosen, and create stores the ticket on the server, through the app's pages on the phone.
 using System;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Comments and watchers of a ticket (issue 7): the comment tab lists, adds, edits and deletes comments
+// Comments and watchers of a ticket: the comment tab lists, adds, edits and deletes comments
 // and keeps the ticket's watchers, through the app's own pages on the phone against the server.
 using System;
 using System.Collections.Generic;
