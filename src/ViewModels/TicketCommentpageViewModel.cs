@@ -926,9 +926,9 @@ namespace LanroTra.ViewModels
         {
             var client = new RestClient<TicketCommentsModel>();
             var url = Application.Current.Properties["host"].ToString() + "ixteVio_api/Ticket/CommentList/?entityId=" + id.ToString();
-            var result1 = await client.Get(url);
-            // result1.Data is read without checking it; if result1 is null this throws.
-            var result = result1.Data;
+            var response = await client.Get(url);
+            // response.Data is read without checking it; if response is null this throws.
+            var result = response.Data;
             if (result != null)
             {
                 TicketCommentListCollection = new System.Collections.ObjectModel.ObservableCollection<TicketComment>(
@@ -949,8 +949,8 @@ namespace LanroTra.ViewModels
         {
             var client = new RestClient<BaseModel>();
             var url = Application.Current.Properties["host"].ToString() + "ixteVio_api/Ticket/DeleteTicketComment/?Id=" + id.ToString();
-            var result1 = await client.Get(url);
-            var result = result1.Data;
+            var response = await client.Get(url);
+            var result = response.Data;
             if (result != null)
             {
                 DependencyService.Get<Models.IMessage>().LongAlert(result.Message);
@@ -1028,8 +1028,8 @@ namespace LanroTra.ViewModels
                     var url = Application.Current.Properties["host"].ToString() + "ixteVio_api/Ticket/InsertTicketComment/?entityId="
                         + id.ToString() + "&comment=" + Uri.EscapeDataString(comments ?? string.Empty) + "&makePublic="
                         + makePublic.ToString();
-                    var result1 = await client.Get(url);
-                    var result = result1.Data;
+                    var response = await client.Get(url);
+                    var result = response.Data;
                     if (result != null)
                     {
                         IsRunning = false;
@@ -1119,8 +1119,8 @@ namespace LanroTra.ViewModels
                     var url = Application.Current.Properties["host"].ToString()
                         + "ixteVio_api/Ticket/EditCommentPopup/?Comment=" + comments + "&MakePublic="
                         + makePublic.ToString() + "&Id=" + commentId.ToString() + "&CommentAttachmentIds=" + EditCommentAttachmentIds;
-                    var result1 = await client.Get(url);
-                    var result = result1.Data;
+                    var response = await client.Get(url);
+                    var result = response.Data;
                     if (result != null)
                     {
                         EditComment = string.Empty;
@@ -1183,8 +1183,8 @@ namespace LanroTra.ViewModels
             var client = new RestClient<BaseModel>();
             var url = Application.Current.Properties["host"].ToString() + "ixteVio_api/Ticket/InsertEmployeeWatcher/?employeeWatcherId="
                 + watcherId.ToString() + "&cwEntityId=" + ticketId.ToString();
-            var result1 = await client.Get(url);
-            var result = result1.Data;
+            var response = await client.Get(url);
+            var result = response.Data;
             if (result != null)
             {
                 DependencyService.Get<Models.IMessage>().LongAlert(result.Message);
@@ -1203,8 +1203,8 @@ namespace LanroTra.ViewModels
             var client = new RestClient<BaseModel>();
             var url = Application.Current.Properties["host"].ToString() + "ixteVio_api/Ticket/DeleteEmployeeWatcher/?employeeWatcherId="
                 + watcherId + "&entityId=" + ticketId.ToString();
-            var result1 = await client.Get(url);
-            var result = result1.Data;
+            var response = await client.Get(url);
+            var result = response.Data;
             if (result != null)
             {
                 DependencyService.Get<Models.IMessage>().LongAlert(result.Message);
@@ -1227,8 +1227,8 @@ namespace LanroTra.ViewModels
                 var url = Application.Current.Properties["host"].ToString() + "ixteVio_api/Ticket/GetTicketCommentGenericEmployeeWatcher/?ticketId="
                     + ticketId.ToString();
                 var client = new RestClient<WatcherListModel>();
-                var result1 = await client.Get(url);
-                var result = result1.Data;
+                var response = await client.Get(url);
+                var result = response.Data;
                 if (result != null)
                 {
                     CommentEmployeeWatcherList = new ObservableCollection<SelectListItem>(result.Item);
@@ -1252,8 +1252,8 @@ namespace LanroTra.ViewModels
                 var url = Application.Current.Properties["host"].ToString() + "ixteVio_api/Ticket/GetTicketCommentGenericContactWatcher/?ticketId="
                     + ticketId.ToString();
                 var client = new RestClient<CompanyProductServiceList>();
-                var result1 = await client.Get(url);
-                var result = result1.Data;
+                var response = await client.Get(url);
+                var result = response.Data;
                 // Uses result.Success, not a null check. A null reply throws, and the empty catch
                 // swallows it, so the contact list keeps its old value.
                 if (result.Success)
