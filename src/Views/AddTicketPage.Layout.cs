@@ -1,6 +1,5 @@
 using LanroTra.CustomStyles;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace LanroTra.Views
 {

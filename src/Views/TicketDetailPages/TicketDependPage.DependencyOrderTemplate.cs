@@ -2,7 +2,6 @@ namespace LanroTra.Views.TicketDetailPages
 {
     using System;
     using Xamarin.Forms;
-    using Xamarin.Forms.Xaml;
     using LanroTra.CustomStyles;
 
     public partial class TicketDependPage

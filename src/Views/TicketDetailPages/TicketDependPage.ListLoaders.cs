@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Threading.Tasks;
 using LanroTra.Helpers;
 using LanroTra.Localization;
